@@ -1,0 +1,10 @@
+namespace DradaZo
+{
+  public class KProcess
+  {
+    public KProcess()
+    {
+      return;
+    }
+  }
+}

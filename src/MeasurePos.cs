@@ -1,0 +1,607 @@
+using System;
+using System.Collections.Generic;
+using OpenCvSharp;
+
+namespace DradaZo
+{
+    public class MeasurePos
+    {
+        public void Dispose()
+        {
+
+        }
+        /// <summary>
+        /// 获取采样路径旋转图像
+        /// </summary>
+        /// <param name="image">输入图像矩阵</param>
+        /// <param name="length1">采样区域长度1</param>
+        /// <param name="length2">采样区域长度2</param>
+        /// <param name="angle">采样区域角度(0-90)</param>
+        /// <param name="ptdCnt">采样区域中心点</param>
+        private static void GetProfieMat(ref Mat image, double length1, double length2, double angle, Point2f ptdCnt)
+        {
+            if (image.Empty()) return;
+            if (image.Channels() > 1) Cv2.CvtColor(image, image, ColorConversionCodes.BGR2GRAY);
+            Mat rotM = Cv2.GetRotationMatrix2D(new Point2f((float)ptdCnt.X, (float)ptdCnt.Y), -angle, 1);	//计算二维旋转的仿射矩阵
+            Cv2.WarpAffine(image, image, rotM, image.Size(), InterpolationFlags.Cubic | InterpolationFlags.WarpInverseMap);	//通过上一步长的仿射矩阵对原始图像进行仿射变换，获取旋转矫正过的图像
+            double[,] pts = { { ptdCnt.X }, { ptdCnt.Y }, { 1 } };
+            Mat ptsMat = rotM * new Mat(3, 1, MatType.CV_64FC1, pts);
+            double pt_X = ptsMat.At<double>(0, 0);
+            double pt_Y = ptsMat.At<double>(1, 0);
+            double[,] srcTri = { { 1, 0, pt_X - length1 * 0.5 }, { 0, 1, pt_Y - length2 * 0.5 } };//平移，长距离时需变小
+            Mat rotM2 = new Mat(2, 3, MatType.CV_64FC1, srcTri); //变换矩阵
+            Cv2.WarpAffine(image, image, rotM2, new OpenCvSharp.Size(length1, length2), InterpolationFlags.Cubic | InterpolationFlags.WarpInverseMap);	//通过上一步长的仿射矩阵对原始图像进行仿射变换，获取旋转矫正过的图像
+        }
+        /// <summary>
+        /// 通过一阶高斯核对采样矩阵进行滤波
+        /// </summary>
+        /// <param name="image">采样矩阵</param>
+        /// <param name="sigma">标准差用于调整滤波权度 
+        /// 数值越大权值越高滤波程度越大</param>
+        private static void FilterMat(ref Mat image, double sigma)
+        {
+            if (image.Empty())
+                return;
+            if (image.Channels() > 1)
+            {
+                Cv2.CvtColor(image, image, ColorConversionCodes.BGR2GRAY);
+            }
+            Cv2.GaussianBlur(image, image, new OpenCvSharp.Size(1, 3), sigma, 0, BorderTypes.Reflect101);
+        }
+        /// <summary>
+        /// 根据一阶高斯滤波核对滤波后的矩阵 
+        /// 求取每个像素点的梯度值
+        /// </summary>
+        /// <param name="image">采样滤波矩阵</param>
+        /// <param name="sigma">标准差用于调整滤波权度 
+        /// 数值越大权值越高滤波程度越大</param>
+        /// <returns>梯度矩阵</returns>
+        private static void GetGradientMat(ref Mat image, double sigma)
+        {
+            if (image.Empty())
+                return;
+            if (image.Channels() > 1)
+            {
+                Cv2.CvtColor(image, image, ColorConversionCodes.BGR2GRAY);
+            }
+            Cv2.Reduce(image, image, ReduceDimension.Row, ReduceTypes.Avg, (int)MatType.CV_64FC1);   //按列求均值
+            Cv2.Sobel(image, image, MatType.CV_64FC1, 1, 0, 1, 1, 0, BorderTypes.Reflect101);//求行像素梯度 一阶高斯卷积核
+            image = sigma * Math.Sqrt(2 * Math.PI) * image;//标准化边缘的真实梯度
+        }
+        /// <summary>
+        /// 根据梯度矩阵求得亚像素等级的边缘点
+        /// </summary>
+        /// <param name="image">一阶高斯滤波核对滤波后的矩阵 // </param>
+        /// <param name="threshold">像素梯度阈值
+        /// 阈值越大提取梯度越明显的像素点</param>
+        /// <param name="translation">设置像素梯度变化结果</param>
+        /// <param name="select">查找边缘结果</param>
+        /// <param name="ptdStart">采样区域线段起始坐标</param>
+        /// <param name="ptdEnd">采样区域线段终点坐标</param>
+        /// <param name="angle">采样区域旋转角度</param>
+        /// <returns>亚像素等级的边缘点集坐标</returns>
+        private static unsafe void GetEdgePoint(Mat image, int threshold, Translation translation, Selection select, Point2f ptdStart, Point2f ptdEnd, double angle, out List<Point2f> edgePts, out List<double> gradients)
+        {
+            edgePts = new List<Point2f>();
+            gradients = new List<double>();
+            List<Point2f> pftlst = new List<Point2f>();//当前梯度中的边缘点
+            if (image.Empty())
+                return;
+            if (image.Channels() > 1)
+            {
+                Cv2.CvtColor(image, image, ColorConversionCodes.BGR2GRAY);
+            }
+            IntPtr ptr = image.Ptr(0);
+            unsafe
+            {
+                double* p = (double*)ptr.ToPointer();
+                pftlst.Clear();
+                edgePts.Clear();
+                //首先过滤掉绝对值比阈值小的点
+                for (int ii = 0; ii < image.Cols; ii++)
+                {
+                    double grade = Math.Abs(p[ii]);
+                    if (grade >= threshold)
+                        pftlst.Add(new Point2f(ii, (float)p[ii]));
+                }
+                int k = 0;
+                //仅保留边缘像素梯度为正或为负的像素点
+                if (translation == Translation.Positive)
+                {
+                    while (k < pftlst.Count)
+                    {
+                        if (pftlst[k].Y <= 0)
+                            pftlst.RemoveAt(k);
+                        else
+                            k++;
+                    }
+
+                }
+                else if (translation == Translation.Negative)
+                {
+                    while (k < pftlst.Count)
+                    {
+                        if (pftlst[k].Y > 0)
+                            pftlst.RemoveAt(k);
+                        else
+                            k++;
+                    }
+                }
+                if (pftlst.Count == 0)
+                {
+                    return;
+                }
+                //保留满足查找边缘条件的像素点
+                if (select == Selection.First)                  //第一个满足的像素点
+                {
+                    pftlst.RemoveRange(1, pftlst.Count - 1);
+                }
+                else if (select == Selection.Last)              //最后一个满足的像素点
+                {
+                    pftlst.RemoveRange(0, pftlst.Count - 1);
+                }
+                else if (select == Selection.Strongest)         //梯度的绝对值最大的像素点
+                {
+                    Point2f ptdMaxGradient = new Point2f(0, 0);
+                    double gradientMax = 0;
+                    foreach (Point2f ptd in pftlst)
+                    {
+                        if (Math.Abs(ptd.Y) >= gradientMax)
+                        {
+                            ptdMaxGradient = ptd;
+                            gradientMax = Math.Abs(ptd.Y);
+                        }
+                    }
+                    pftlst.Clear();
+                    pftlst.Add(ptdMaxGradient);
+                }
+                else if (select == Selection.Weakest)           //梯度的绝对值最小的像素点
+                {
+                    Point2f ptdMinGradient = new Point2f(0, 1E+008f);
+                    foreach (Point2f ptd in pftlst)
+                    {
+                        if (Math.Abs(ptd.Y) <= ptdMinGradient.Y)
+                        {
+                            ptdMinGradient.Y = (float)Math.Abs(ptd.Y);
+                            ptdMinGradient.X = ptd.X;
+                        }
+                    }
+                    pftlst.Clear();
+                    pftlst.Add(ptdMinGradient);
+                }
+                //由于在旋转过的图像中寻找到的边缘点，需进一步得到未旋转前实际的边缘点坐标。
+                float x = 0;
+                float y = 0;
+                double slope = Algorithm.Metrology.GetLineSlope(ptdStart, ptdEnd);
+                double intercept = ptdStart.Y - slope * ptdStart.X;
+                double rad = Algorithm.Utility.ToRad(angle);
+                foreach (Point2f ptd in pftlst)//计算每个边缘点位置
+                {
+                    if (double.IsInfinity(slope))//垂线
+                    {
+                        x = (float)ptdStart.X;
+                        y = (float)(ptdEnd.Y + Math.Sin(rad) * ptd.X);
+                    }
+                    else // 非垂线
+                    {
+                        x = (float)(ptdStart.X + ptd.X * Math.Cos(rad));
+                        y = (float)(slope * x + intercept);
+                    }
+                    edgePts.Add(new Point2f(x, y));
+                    gradients.Add(ptd.Y);
+                }
+            }
+        }
+        /// <summary>
+        /// 在矩形区域内查找边缘
+        /// </summary>
+        /// <param name="image">输入图像矩阵</param>
+        /// <param name="ptCnt">采样区域中心点坐标</param>
+        /// <param name="length1">采样区域大小</param>
+        /// <param name="length2">采样区域大小</param>
+        /// <param name="angle">采样区域旋转角度</param>
+        /// <param name="sigma">一阶高斯算子标准差用于调整权重 
+        /// 数值越大权值越高滤波程度越大</param>
+        /// <param name="threshold">像素梯度阈值  
+        /// 阈值越大提取梯度越明显的像素点</param>
+        /// <param name="translation">像素梯度变化结果</param>
+        /// <param name="select">查找边缘结果</param>
+        /// <param name="edgePtds">边缘点集合</param>
+        /// <param name="gradients">边缘梯度集合</param>
+        /// <returns>是否将会成功 true or false</returns>
+        public static bool FindEdgesPts(Mat image, Point2f ptCnt, double length1, double length2, double angle, double sigma, int threshold, Translation translation, Selection select,
+                                        out List<Point2f> edgePtds, out List<double> gradients)
+        {
+            edgePtds = new List<Point2f>();
+            gradients = new List<double>();
+            Mat src = new Mat();//clone一份图片
+            try
+            {
+                if (image.Empty())
+                    return false;
+                image.CopyTo(src);
+                if (src.Channels() > 1)
+                {
+                    Cv2.CvtColor(src, src, ColorConversionCodes.BGR2GRAY);
+                }
+                Point2f ptStart; Point2f ptEnd;
+                int filterThreshold = (int)(threshold * (sigma * Math.Sqrt(2 * Math.PI)));//过滤掉边缘点过于相邻的点
+                Algorithm.Metrology.GetEndPointsOfLine(ptCnt, angle, length1, out ptStart, out ptEnd);
+                GetProfieMat(ref src, length1, length2, angle, ptCnt);//图像旋转矫正.根据线段信息获取线段区域图像剪影
+                FilterMat(ref src, sigma);//图像滤波降噪-高斯卷积核滤波
+                GetGradientMat(ref src, sigma);//获取真实梯度值
+                GetEdgePoint(src, filterThreshold, translation, select, ptStart, ptEnd, angle, out edgePtds, out gradients);
+            }
+            catch
+            {
+            }
+            src.Dispose();
+            return edgePtds.Count > 0;
+        }
+        #region
+
+        private static void GetCaliperPoints(Point2f cntpt2f, double length1, double length2, double angle, out int miny, out int maxy, out List<Point2f> pt2fs, out List<int>[] sortx)
+        {
+            miny = 0; maxy = 0;
+            pt2fs = new List<Point2f>(); sortx = new List<int>[0];
+            try
+            {
+                int len1div2; int len2div2;
+                int xx0 = 0, yy0 = 0;
+                int xx1 = 0, yy1 = 0;
+                int xx2 = 0, yy2 = 0;
+                double tanValue, cosValue, sinValue;
+                double empty1, empty2, empty3, empty4, empty5, empty6;
+
+                int countx = 0;
+                int modify = 0;
+                len1div2 = (int)(length1 / 2);
+                len2div2 = (int)(length2 / 2);
+                tanValue = 3.141592653589793 * (0 - angle) / 180;
+                cosValue = Math.Cos(tanValue);
+                sinValue = Math.Sin(tanValue);
+                empty1 = cntpt2f.X;
+                empty2 = cntpt2f.Y;
+                // i,j为四个矩形顶点的坐标
+                if (angle > 0 && angle <= 90)
+                {
+                    xx0 = -len1div2; yy0 = -len2div2;
+                    xx1 = len1div2; yy1 = len2div2;
+                }
+                else if (angle > 90 && angle <= 180)
+                {
+                    xx0 = -len1div2; yy0 = len2div2;
+                    xx1 = len1div2; yy1 = -len2div2;
+                }
+                else if (angle > -180 && angle <= -90 || angle > 180 && angle <= 270)
+                {
+                    xx0 = len1div2; yy0 = len2div2;
+                    xx1 = -len1div2; yy1 = -len2div2;
+                }
+                else if (angle > -90 && angle <= 0 || angle > 270 && angle <= 360)
+                {
+                    xx0 = len1div2; yy0 = -len2div2;
+                    xx1 = -len1div2; yy1 = len2div2;
+                }
+                //计算出矩阵在原图像中的顶点坐标（输出顶点就是矩形！）
+                empty3 = -sinValue * xx0 + cosValue * yy0 + empty2;
+                empty4 = -sinValue * xx1 + cosValue * yy1 + empty2;
+                miny = (int)empty3;
+                maxy = (int)empty4;
+                //得到行数
+                int nump = maxy - miny + 1;
+                sortx = new List<int>[nump];
+                for (int k = 0; k < nump; k++)
+                {
+                    sortx[k] = new List<int>();
+                }
+                //求出矩形中每个点的坐标
+                countx = 0;
+                for (xx2 = -len1div2; xx2 <= len1div2; xx2++)
+                {
+                    for (yy2 = -len2div2; yy2 <= len2div2; yy2++)
+                    {
+                        empty5 = cosValue * xx2 + sinValue * yy2 + empty1;
+                        empty6 = -sinValue * xx2 + cosValue * yy2 + empty2;
+                        pt2fs.Add(new Point2f((float)empty5, (float)empty6));//加入列表
+                        modify = (int)empty6 - miny;
+                        sortx[modify].Add(countx);
+                        countx++;
+                    }
+                }
+            }
+            catch
+            {
+
+            }
+        }
+
+        private static unsafe void GetCaliperPointsValue(Mat src, int miny, int maxy, List<Point2f> pt2fs, List<int>[] sortx, out double[] pt2fvalues)
+        {
+            int num = pt2fs.Count;
+            if (num > 0)
+                pt2fvalues = new double[num];
+            else
+            {
+                pt2fvalues = new double[0];
+                return;
+            }
+            try
+            {
+                int countx = 0;
+                int num1src = -1;
+                int xx1src = 0;
+                int width = src.Width;
+                int height = src.Height;
+                for (int yy = miny; yy <= maxy; yy++)
+                {
+                    num1src++;
+                    if (yy < 0 || yy >= height - 1)
+                    {
+                        for (int k = 0; k < sortx[num1src].Count; k++)
+                        {
+                            countx = sortx[num1src][k];
+                            pt2fvalues[countx] = 0;
+                        }
+                        continue;
+                    }
+                    var img = src.Ptr(yy);
+                    byte* pImage = (byte*)img.ToPointer();
+                    for (int k = 0; k < sortx[num1src].Count; k++)
+                    {
+                        countx = sortx[num1src][k];
+                        xx1src = (int)pt2fs[countx].X;
+                        if (xx1src < 0 || xx1src >= width - 1)
+                            pt2fvalues[countx] = 0;
+                        else
+                            pt2fvalues[countx] = pImage[xx1src];
+                    }
+                }
+            }
+            catch
+            {
+
+            }
+        }
+
+        private static bool CalculateGradient(List<Point2f> pt2fs, double[] ptfvalues, int width, int height, int len1count, int len2count, out List<Point2f> pt2faxis, out List<double> gradients)
+        {
+            pt2faxis = new List<Point2f>();
+            gradients = new List<double>();
+            if (len1count * len2count != ptfvalues.Length)
+                return false;           //采样区域点数不整，线段可能是垂直或水平方向，暂时报错
+            try
+            {
+                List<Point2f> listpf = new List<Point2f>();
+                List<double> listvalue = new List<double>();
+                float coor1 = 0, coor2 = 0;
+                double value = 0;
+                float xx1 = 0, yy1 = 0;
+                double value1 = 0;
+                int record = 0;
+                //按行卷积
+                for (int i = 0; i < len1count; i++)
+                {
+                    coor1 = 0;
+                    coor2 = 0;
+                    record = 0;
+                    value = 0;
+                    for (int j = 0; j < len2count; j++)
+                    {
+                        xx1 = pt2fs[i * len2count + j].X;
+                        yy1 = pt2fs[i * len2count + j].Y;
+                        value1 = ptfvalues[i * len2count + j];
+                        coor1 += xx1;
+                        coor2 += yy1;
+                        if (xx1 < 0 || xx1 >= width - 1 || yy1 < 0 || yy1 >= height - 1)
+                            continue;
+                        value += value1;
+                        record++;
+                    }
+                    coor1 = coor1 / len2count;
+                    coor2 = coor2 / len2count;
+                    if (record > 0)
+                    {
+                        value = value / record;
+                        listvalue.Add(value);
+                    }
+                    else
+                    {
+                        listvalue.Add(0);
+                    }
+                    listpf.Add(new Point2f(coor1, coor2));
+                }
+                //计算梯度
+                for (int ii = 0; ii < listpf.Count - 1; ii++)
+                {
+                    //生成梯度点  
+                    if (listpf[ii].X < 0 || listpf[ii].X >= width || listpf[ii].Y < 0 || listpf[ii].Y >= height || listpf[ii + 1].X < 0 || listpf[ii + 1].X >= width || listpf[ii + 1].Y < 0 || listpf[ii + 1].Y >= height)
+                    {
+                        value = 0;
+                    }
+                    else
+                    {
+                        value = listvalue[ii + 1] - listvalue[ii];
+                    }
+                    coor1 = (listpf[ii].X + listpf[ii + 1].X) * 0.5f;
+                    coor2 = (listpf[ii].Y + listpf[ii + 1].Y) * 0.5f;
+                    pt2faxis.Add(new Point2f(coor1, coor2));
+                    gradients.Add(value);
+                }
+            }
+            catch
+            {
+
+            }
+            return true;
+        }
+
+        private static int FilterCandidatePts(List<Point2f> pt2faxis, List<double> gradients, double threshold, double sigma, out List<Point2f> candidatePt2fs, out List<double> candidateGadients)
+        {
+            candidatePt2fs = new List<Point2f>();
+            candidateGadients = new List<double>();
+            int maxCount = (int)sigma + 1;
+            int maxIndex;
+            double grad1, grad2;
+            double distancetMin;      //存放最小距离  
+            bool flag1 = false;       //if (flag1 == true) 代表该点不是伪边缘点判定；flag1 == fasle 代表该点是伪边缘点 
+            for (int i = 0; i < pt2faxis.Count; i++)
+            {
+                flag1 = false;
+                grad1 = gradients[i];
+                if (Math.Abs(grad1) >= threshold)//求大于阈值的梯度
+                {
+                    flag1 = true;
+                    //生成最大索引值
+                    maxIndex = i + maxCount < pt2faxis.Count ? i + maxCount : pt2faxis.Count - 1;
+                    for (int j = i + 1; j <= maxIndex; j++)      //剔除伪边缘点
+                    {
+                        grad2 = gradients[j];
+                        if (Math.Abs(grad2) >= threshold)
+                        {
+                            if ((grad1 / grad2) < 0)
+                            {
+                                distancetMin = Math.Sqrt((pt2faxis[i].X - pt2faxis[j].X) * (pt2faxis[i].X - pt2faxis[j].X) + (pt2faxis[i].Y - pt2faxis[j].Y) * (pt2faxis[i].Y - pt2faxis[j].Y));
+                                if (distancetMin < sigma)
+                                {
+                                    flag1 = false;
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                    if (flag1)
+                    {
+                        candidatePt2fs.Add(new Point2f(pt2faxis[i].X, pt2faxis[i].Y));
+                        candidateGadients.Add(grad1);
+                    }
+                }
+            }
+            return candidateGadients.Count;
+        }
+
+        private static int GetEdgePoint(ref List<Point2f> candidatePt2fs, ref List<double> gradients, Translation translation, Selection select)
+        {
+            int k = 0;
+            //仅保留边缘像素梯度为正或为负的像素点
+            if (translation == Translation.Negative)
+            {
+                while (k < gradients.Count)
+                {
+                    if (gradients[k] > 0)
+                    {
+                        gradients.RemoveAt(k);
+                        candidatePt2fs.RemoveAt(k);
+                    }
+                    else
+                        k++;
+                }
+
+            }
+            else if (translation == Translation.Positive)
+            {
+                while (k < gradients.Count)
+                {
+                    if (gradients[k] <= 0)
+                    {
+                        gradients.RemoveAt(k);
+                        candidatePt2fs.RemoveAt(k);
+                    }
+                    else
+                        k++;
+                }
+            }
+            if (gradients.Count == 0)
+            {
+                return 0;
+            }
+            //保留满足查找边缘条件的像素点
+            if (select == Selection.First)                  //第一个满足的像素点
+            {
+                candidatePt2fs.RemoveRange(1, candidatePt2fs.Count - 1);
+                gradients.RemoveRange(1, gradients.Count - 1);
+            }
+            else if (select == Selection.Last)              //最后一个满足的像素点
+            {
+                candidatePt2fs.RemoveRange(0, candidatePt2fs.Count - 1);
+                gradients.RemoveRange(0, gradients.Count - 1);
+            }
+            else if (select == Selection.Strongest)         //梯度的绝对值最大的像素点
+            {
+                while (gradients.Count > 1)
+                {
+                    if (Math.Abs(gradients[0]) >= Math.Abs(gradients[1]))
+                    {
+                        gradients.RemoveAt(1);
+                        candidatePt2fs.RemoveAt(1);
+                    }
+                    else
+                    {
+                        gradients.RemoveAt(0);
+                        candidatePt2fs.RemoveAt(0);
+                    }
+                }
+            }
+            else if (select == Selection.Weakest)           //梯度的绝对值最小的像素点
+            {
+                while (gradients.Count > 1)
+                {
+                    if (Math.Abs(gradients[0]) >= Math.Abs(gradients[1]))
+                    {
+                        gradients.RemoveAt(0);
+                        candidatePt2fs.RemoveAt(0);
+                    }
+                    else
+                    {
+                        gradients.RemoveAt(1);
+                        candidatePt2fs.RemoveAt(1);
+                    }
+                }
+            }
+            return candidatePt2fs.Count;
+        }
+        //实现在区域内寻找边缘梯度
+        public static bool MeasurePoint(Mat src, Point2f ptfCnt, double length1, double length2, double angle, double sigma, int threshold, Translation translation, Selection select, out List<Point2f> edgePts, out List<double> gradients)
+        {
+            edgePts = new List<Point2f>();
+            gradients = new List<double>();
+            Mat srcCopy = new Mat();
+            int width, height;
+            int len1count, len2count;
+            int miny, maxy;
+            List<Point2f> cntlines = new List<Point2f>();
+            List<Point2f> pt2faxis = new List<Point2f>();
+            List<int>[] sortx;
+            double[] ptfvalues;
+            List<double> listGradient;
+            int num = 0;
+            if (src.Empty())
+                return false;
+            src.CopyTo(srcCopy);
+            if (srcCopy.Channels() > 1)
+            {
+                Cv2.CvtColor(srcCopy, srcCopy, ColorConversionCodes.BGR2GRAY);
+            }
+            width = srcCopy.Width;
+            height = srcCopy.Height;
+            len1count = (int)(length1 / 2) * 2 + 1;//采样区域点数
+            len2count = (int)(length2 / 2) * 2 + 1;//采样区域点数
+            GetCaliperPoints(ptfCnt, length1, length2, angle,
+                             out miny, out maxy, out cntlines, out sortx);
+            GetCaliperPointsValue(srcCopy, miny, maxy, cntlines, sortx,
+                              out ptfvalues);
+            CalculateGradient(cntlines, ptfvalues, width, height, len1count, len2count,
+                              out pt2faxis, out listGradient);
+            num = FilterCandidatePts(pt2faxis, listGradient,
+                            threshold, sigma,
+                            out edgePts, out gradients);
+            if (num > 0)
+            {
+                num = GetEdgePoint(ref edgePts, ref gradients, translation, select);
+            }
+            return num > 0 ? true : false;
+        }
+
+        #endregion
+    }
+}
