@@ -44,6 +44,7 @@ namespace DradaZo
             _Al3D = new K3D();
             _Filter = new KFilter();
             _Calibration = new KCalibration();
+            _Process = new KProcess();
         }
     }
 }

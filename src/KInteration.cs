@@ -21,15 +21,15 @@ namespace DradaZo
 
             if (image.PixelFormat == PixelFormat.Format8bppIndexed)
             {
-                mat = new Mat(image.Height, image.Width, MatType.CV_8UC1, image.IntPtrData, 0);
+                mat = Mat.FromPixelData(image.Height, image.Width, MatType.CV_8UC1, image.IntPtrData, 0);
             }
             else if (image.PixelFormat == System.Drawing.Imaging.PixelFormat.Format24bppRgb)
             {
-                mat = new Mat(image.Height, image.Width, MatType.CV_8UC3, image.IntPtrData, 0);
+                mat = Mat.FromPixelData(image.Height, image.Width, MatType.CV_8UC3, image.IntPtrData, 0);
             }
             else if (image.PixelFormat == System.Drawing.Imaging.PixelFormat.Format32bppArgb)
             {
-                mat = new Mat(image.Height, image.Width, MatType.CV_8UC4, image.IntPtrData, 0);
+                mat = Mat.FromPixelData(image.Height, image.Width, MatType.CV_8UC4, image.IntPtrData, 0);
             }
             else
             {

@@ -6,8 +6,7 @@
  * and Utility.ToDeg. The last three methods hand the image, region and edge settings to
  * MeasurePos, MeasureLine and MeasureCircle and return what those give back.
  */
-using Algorithm;
-using Algorithm.Metrology;
+using static DradaZo.Algorithm;
 using OpenCvSharp;
 using System;
 using System.Collections.Generic;

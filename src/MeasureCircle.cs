@@ -2,7 +2,7 @@ using OpenCvSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Algorithm.Metrology;
+using static DradaZo.Algorithm;
 
 namespace DradaZo
 {
@@ -22,7 +22,7 @@ namespace DradaZo
       if (pointsNum < 3) return;
 
       // 生成随机数
-      RNG rng = new RNG();
+      RNG rng = new RNG(0xffffffff);
 
       // 当前最优值
       double bestValue = -1;
@@ -40,9 +40,9 @@ namespace DradaZo
         Point2f pts1 = new Point2f(0f, 0f), pts2 = new Point2f(0f, 0f), pts3 = new Point2f(0f, 0f);
         while (true)
         {
-          sampleP1 = (int)rng.Run(pointsNum);
-          sampleP2 = (int)rng.Run(pointsNum);
-          sampleP3 = (int)rng.Run(pointsNum);
+          sampleP1 = rng.Uniform(0, (int)pointsNum);
+          sampleP2 = rng.Uniform(0, (int)pointsNum);
+          sampleP3 = rng.Uniform(0, (int)pointsNum);
           // 三个点不能相同
           if (sampleP1 != sampleP2 && sampleP1 != sampleP3 && sampleP2 != sampleP3
             && points[sampleP1].Y != points[sampleP2].Y && points[sampleP1].Y != points[sampleP3].Y)
@@ -53,14 +53,14 @@ namespace DradaZo
         pts3 = points[sampleP3];
 
         // 求中垂线交点，即圆心
-        Point2f pts12 = GetPPCenter(pts1, pts2);
+        Point2f pts12 = Metrology.GetPPCenter(pts1, pts2);
         // pts1，pts2中垂线斜率
-        double k12 = -1.0 / GetLineSlope(pts1, pts2);
+        double k12 = -1.0 / Metrology.GetLineSlope(pts1, pts2);
         // pts1，pts2中垂线方程（y=kx+b）
         double b12 = pts12.Y - k12 * pts12.X;
 
-        Point2f pts13 = GetPPCenter(pts1, pts3);
-        double k13 = -1.0 / GetLineSlope(pts1, pts3);
+        Point2f pts13 = Metrology.GetPPCenter(pts1, pts3);
+        double k13 = -1.0 / Metrology.GetLineSlope(pts1, pts3);
         double b13 = pts13.Y - k13 * pts13.X;
 
         // 中垂线交点
@@ -69,7 +69,7 @@ namespace DradaZo
         circleCpt.Y = (float)(k12 * circleCpt.X + b12);
 
         // 半径
-        double circleR = GetPPDistance(circleCpt, pts1);
+        double circleR = Metrology.GetPPDistance(circleCpt, pts1);
 
         // 步骤二：统计阈值内的点
         double inliers = 0;
@@ -77,7 +77,7 @@ namespace DradaZo
         for (int i = 0; i < (int)pointsNum; i++)
         {
           // 计算距离范围
-          double err = circleR - GetPPDistance(points[i], circleCpt);
+          double err = circleR - Metrology.GetPPDistance(points[i], circleCpt);
           // 是否在阈值范围内
           if (Math.Abs(err) < sigma)
             inliers++;
@@ -253,7 +253,7 @@ namespace DradaZo
       // 找到固定个点的坐标及角度信息
       List<Point2f> ptsEquinox = new List<Point2f>();
       List<double> angleList = new List<double>();
-      GetEquinoxPointsOfCircle(ptfCnt, radius, numMeasure, out angleList, out ptsEquinox);
+      Metrology.GetEquinoxPointsOfCircle(ptfCnt, radius, numMeasure, out angleList, out ptsEquinox);
 
       // 对所有的点做边缘检测
       List<Point2f> edgePoints = new List<Point2f>();
