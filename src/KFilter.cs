@@ -173,18 +173,18 @@ namespace DradaZo
             double[] real;
             double[] imaginary;
             Eigen(hessianmat, 100, 0.0001, out real, out imaginary);
-            //得到的特征值最大值 小于0 说明是极小值 大于0说明是极大值
+            //得到的特征值最大值 小于0 说明是极大值 大于0说明是极小值
             min = Math.Min(Math.Abs(real[0]),Math.Abs(real[1]));
             if (min > value)//阈值越大，内部区域需要越厚实
             {
                 issubpixel = 0;
                 if (real[0] < 0 && real[1] < 0)
                 {
-                    issubpixel = -1;
+                    issubpixel = 1;
                 }
                 else if (real[0] > 0 && real[1] > 0)
                 {
-                    issubpixel = 1;
+                    issubpixel = -1;
                 }
             }
             return issubpixel;

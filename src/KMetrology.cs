@@ -78,20 +78,20 @@ namespace DradaZo
             // The denominator, r and s are built from products of coordinate differences. A
             // denominator within 1e-7 of zero returns false, and true needs both r and s inside
             // [0, 1].
-            double denominator = (line1end.X - line1start.X) * (line1end.Y - line1start.Y) -
-                (line2start.X - line2end.X) * (line2start.Y - line2end.Y);
+            double denominator = (line1end.X - line1start.X) * (line2start.Y - line2end.Y) -
+                (line2start.X - line2end.X) * (line1end.Y - line1start.Y);
 
             if (denominator > -0.0000001 && denominator < 0.0000001)
                 return false;
 
-            double r = ((line2start.X - line1start.X) * (line2start.Y - line1start.Y) -
-                (line2start.X - line2end.X) * (line2start.Y - line2end.Y)) / denominator;
+            double r = ((line2start.X - line1start.X) * (line2start.Y - line2end.Y) -
+                (line2start.X - line2end.X) * (line2start.Y - line1start.Y)) / denominator;
 
             if (r > 1 || r < 0)
                 return false;
 
-            double s = ((line1end.X - line1start.X) * (line1end.Y - line1start.Y) -
-                (line2start.X - line1start.X) * (line2start.Y - line1start.Y)) / denominator;
+            double s = ((line1end.X - line1start.X) * (line2start.Y - line1start.Y) -
+                (line2start.X - line1start.X) * (line1end.Y - line1start.Y)) / denominator;
 
             if (s > 1 || s < 0)
                 return false;

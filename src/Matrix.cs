@@ -537,7 +537,7 @@ namespace DradaZo
         public void Accompany(ref Matrix A, ref Matrix B)
         {
             // For each element (k, h), the minor that leaves out row k and column h is copied into
-            // arr1. Its Det1 determinant, signed by (-1)^(k+h), is stored in B[k, h].
+            // arr1. Its Det1 determinant, signed by (-1)^(k+h), is stored in B[h, k].
             int i = 0, j = 0;
             Matrix arr1 = new Matrix(A.Rows - 1, A.Cols - 1);//伴随矩阵中做行列式的元素
             for (int k = 0; k < A.Rows; k++)
@@ -562,7 +562,7 @@ namespace DradaZo
                     }
                     i = 0; j = 0;
                     // The sign alternates by position: (0, 0) is +, (0, 1) is -, (1, 1) is +.
-                    B[k, h] = Math.Pow(-1, Convert.ToDouble(k + h)) * arr1.Det1(ref arr1);
+                    B[h, k] = Math.Pow(-1, Convert.ToDouble(k + h)) * arr1.Det1(ref arr1);
                 }
             }
         }
@@ -592,8 +592,8 @@ namespace DradaZo
 
         /// <summary>
         /// Eliminates A in place to upper triangular form and multiplies its diagonal. B holds a
-        /// copy taken first and written back at the end, so A comes out unchanged. nS grows by Cols
-        /// for each row swap, and the factor (-1)^nS is applied once per diagonal entry.
+        /// copy taken first and written back at the end, so A comes out unchanged. nS counts the row
+        /// swaps, and the factor (-1)^nS is applied once.
         /// </summary>
         public double Det1(ref Matrix A)
         {
@@ -624,8 +624,8 @@ namespace DradaZo
                                 arr2[j] = A[i, j];
                                 A[i, j] = arr1[j];
                                 A[h, j] = arr2[j];
-                                nS++;
                             }
+                            nS++;
                             break;
                         }
                         else
@@ -647,10 +647,10 @@ namespace DradaZo
                     }
                 }
             }
-            double sum = 1;
+            double sum = Math.Pow(-1, nS);
             for (int t = 0; t < A.Cols; t++)
             {
-                sum = sum * (Math.Pow(-1, nS)) * A[t, t];
+                sum = sum * A[t, t];
             }
             // Copies the saved values back into A, undoing the elimination.
             B.Equal(ref B, ref A);

@@ -180,7 +180,7 @@ namespace DradaZo
                     if (double.IsInfinity(slope))//垂线
                     {
                         x = (float)ptdStart.X;
-                        y = (float)(ptdEnd.Y + Math.Sin(rad) * ptd.X);
+                        y = (float)(ptdStart.Y + Math.Sin(rad) * ptd.X);
                     }
                     else // 非垂线
                     {

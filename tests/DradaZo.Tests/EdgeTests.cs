@@ -61,5 +61,18 @@ namespace DradaZo.Tests
             Assert.False(MeasurePos.FindEdgesPts(plain, new Point2f(50, 50), 60, 10, 0, 1, 30, Translation.All, Selection.All, out _, out _));
             Assert.False(MeasurePos.MeasurePoint(plain, new Point2f(50, 50), 60, 10, 0, 1, 30, Translation.All, Selection.All, out _, out _));
         }
+
+        [Theory]
+        [InlineData(300, 90)]
+        [InlineData(320, -90)]
+        public void VerticalCaliperFindsHorizontalEdge(float centreY, double angle)
+        {
+            Mat image = new Mat(400, 400, MatType.CV_8UC1, Scalar.All(0));
+            image[new Rect(0, 310, 400, 90)].SetTo(Scalar.All(255));
+            Assert.True(MeasurePos.FindEdgesPts(image, new Point2f(200, centreY), 40, 5, angle, 1, 20, Translation.All, Selection.Strongest, out List<Point2f> pts, out _));
+            Point2f edge = Assert.Single(pts);
+            Assert.Equal(200, edge.X, 3);
+            Assert.InRange(edge.Y, 309, 311);
+        }
     }
 }
