@@ -28,7 +28,7 @@ namespace DradaZo
 
             r02 = cntx;
             r12 = cnty;
-
+            hommat2d = new List<double> { cosrad, -sinrad, r02, sinrad, cosrad, r12, 0, 0, 1 };
 
         }
         

@@ -427,6 +427,9 @@ namespace DradaZo
         {
             int size = winsize * 2 + 1;
             double[,] kernel = new double[size,size];
+            for (int i = -winsize; i <= winsize; i++)
+                for (int j = -winsize; j <= winsize; j++)
+                    kernel[i + winsize, j + winsize] = -j / (2 * Math.PI * Math.Pow(sigma, 4)) * Math.Exp(-1 * (i * i + j * j) / (2 * sigma * sigma));
 
             return kernel;
         }

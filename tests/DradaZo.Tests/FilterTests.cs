@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using OpenCvSharp;
 using Xunit;
@@ -34,6 +35,23 @@ namespace DradaZo.Tests
             Assert.Empty(minima);
             Assert.Empty(maxima);
             Assert.Empty(saddles);
+        }
+
+        [Fact]
+        public void XDirectionDeviationIsGaussianDerivativeAlongColumns()
+        {
+            int w = 3;
+            double sigma = 1.5;
+            double[,] kernel = Filter.GetXDirectionDeviation(w, sigma);
+            Assert.Equal(7, kernel.GetLength(0));
+            Assert.Equal(7, kernel.GetLength(1));
+            Assert.Equal(-1 / (2 * Math.PI * Math.Pow(sigma, 4)) * Math.Exp(-1 / (2 * sigma * sigma)), kernel[w, w + 1], 12);
+            for (int i = 0; i < 7; i++)
+            {
+                Assert.Equal(0, kernel[i, w]);
+                for (int j = 1; j <= w; j++)
+                    Assert.Equal(-kernel[i, w - j], kernel[i, w + j], 12);
+            }
         }
     }
 }
