@@ -760,10 +760,22 @@ namespace DradaZo
                 }
             }
             // For each pivot i, row i is scaled so its diagonal is 1, then every other row
-            // subtracts its column-i entry times row i. No rows are swapped, so a zero diagonal
-            // gives infinities or NaN. For example, [[2,0],[0,4]] gives [[0.5,0],[0,0.25]].
+            // subtracts its column-i entry times row i. A zero diagonal is first swapped with the
+            // first lower row that is nonzero in column i. For example, [[2,0],[0,4]] gives [[0.5,0],[0,0.25]].
             for (i = 0; i < m; i++)
             {
+                for (int r = i + 1; arrays[i, i] == 0 && r < m; r++)
+                {
+                    if (arrays[r, i] != 0)
+                    {
+                        for (int p = 0; p < 2 * n; p++)
+                        {
+                            Temp = arrays[i, p];
+                            arrays[i, p] = arrays[r, p];
+                            arrays[r, p] = Temp;
+                        }
+                    }
+                }
                 //保存矩阵的主对角线的元素，以便进行后续的计算
                 if (arrays[i, i] != 1)
                 {

@@ -77,6 +77,9 @@ namespace DradaZo.Tests
             Matrix plain = new Matrix(3, 3, Matrix.Inverse(a.Arrvals));
             Matrix.Mult(a, plain, out product);
             Assert.Equal(identity, product.Values, new Near());
+
+            double[,] swap = Matrix.Inverse(new double[,] { { 0, -1, 0, 5 }, { 1, 0, 0, 7 }, { 0, 0, 1, 2 }, { 0, 0, 0, 1 } });
+            Assert.Equal(new double[,] { { 0, 1, 0, -7 }, { -1, 0, 0, 5 }, { 0, 0, 1, -2 }, { 0, 0, 0, 1 } }, swap);
         }
 
         [Fact]
