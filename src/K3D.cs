@@ -159,7 +159,9 @@ namespace DradaZo
                 hommat3d[3, 3] = 1;
             }
             catch
-            { }
+            {
+                return false;
+            }
 
             return true;
         }

@@ -33,9 +33,9 @@ namespace DradaZo
                     return;
 
                 //转为灰度图
-                Mat gray = new Mat();
+                using Mat gray = new Mat();
                 if (image.Channels() > 1)
-                    Cv2.CvtColor(image, gray, ColorConversionCodes.RGB2GRAY);
+                    Cv2.CvtColor(image, gray, ColorConversionCodes.BGR2GRAY);
                 else
                     Cv2.CopyTo(image, gray);
 
@@ -43,9 +43,9 @@ namespace DradaZo
                 int height = image.Height;
 
                 //构建卷积核
-                Mat kernelxx = new Mat(2*size +1, 2*size +1, MatType.CV_32FC1, new Scalar(0));
-                Mat kernelyy = new Mat(2 * size + 1, 2 * size + 1, MatType.CV_32FC1, new Scalar(0));
-                Mat kernelxy = new Mat(2 * size + 1, 2 * size + 1, MatType.CV_32FC1, new Scalar(0));
+                using Mat kernelxx = new Mat(2*size +1, 2*size +1, MatType.CV_32FC1, new Scalar(0));
+                using Mat kernelyy = new Mat(2 * size + 1, 2 * size + 1, MatType.CV_32FC1, new Scalar(0));
+                using Mat kernelxy = new Mat(2 * size + 1, 2 * size + 1, MatType.CV_32FC1, new Scalar(0));
 
                 #region 卷积核公式代码
                 for (int i= -size;i <= size;i++)
@@ -59,9 +59,9 @@ namespace DradaZo
                 }
                 #endregion
 
-                Mat derivative1 = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
-                Mat derivative2 = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
-                Mat derivative3 = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
+                using Mat derivative1 = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
+                using Mat derivative2 = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
+                using Mat derivative3 = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
 
                 Cv2.Filter2D(gray, derivative1, derivative1.Depth(), kernelxx, null, 0, BorderTypes.Reflect101);
                 Cv2.Filter2D(gray, derivative2, derivative2.Depth(), kernelyy, null, 0, BorderTypes.Reflect101);
@@ -172,7 +172,7 @@ namespace DradaZo
             min = 0;
             double[] real;
             double[] imaginary;
-            Eigen(hessianmat, 100, 0.0001, out real, out imaginary);
+            Eigen(hessianmat, maxTimes, precision, out real, out imaginary);
             //得到的特征值最大值 小于0 说明是极大值 大于0说明是极小值
             min = Math.Min(Math.Abs(real[0]),Math.Abs(real[1]));
             if (min > value)//阈值越大，内部区域需要越厚实

@@ -33,7 +33,7 @@ namespace DradaZo
             }
             else
             {
-                Bitmap bm = new Bitmap(image.Image);
+                using Bitmap bm = new Bitmap(image.Image);
                 mat = BitmapConverter.ToMat(bm);
             }
         }

@@ -127,9 +127,9 @@ namespace DradaZo
             float xMove = (ptdEnd.X - ptdStart.X) / equinoxNums;
             float yMove = (ptdEnd.Y - ptdStart.Y) / equinoxNums;
 
-            // Adds equinoxNums - 1 points, each i + 0.5 steps from the start. From (0,0) to (10,0)
-            // with 4 divisions, the step is 2.5 and the points fall at x = 1.25, 3.75 and 6.25.
-            for (int i = 0; i < equinoxNums - 1; i++)
+            // Adds equinoxNums points, each i + 0.5 steps from the start. From (0,0) to (10,0) with 4
+            // divisions, the step is 2.5 and the points fall at x = 1.25, 3.75, 6.25 and 8.75.
+            for (int i = 0; i < equinoxNums; i++)
             {
                 float xMoveLen = xMove * (i + 1f / 2);
                 float yMoveLen = yMove * (i + 1f / 2);
@@ -207,6 +207,9 @@ namespace DradaZo
         public double GetPointToLineDistance(Point2f pt2f, Point2f linestartpt, Point2f lineendpt)
         {
             double dline_k = GetLineSlope(linestartpt, lineendpt);
+            // A vertical line has an infinite slope, so its distance is the X difference.
+            if (double.IsInfinity(dline_k))
+                return Math.Abs(pt2f.X - linestartpt.X);
             // Intercept b = y - k·x, taken at the start point.
             double dline_b = linestartpt.Y - dline_k * linestartpt.X;
             return GetPointToLineDistance(pt2f, dline_k, dline_b);
@@ -217,12 +220,13 @@ namespace DradaZo
         /// </summary>
         public Point2f GetIntersectionOfLines(Point2f p1, Point2f p2, Point2f p11, Point2f p22)
         {
-            // Equal slopes return (-1, -1) as a marker. An infinite or NaN slope marks a vertical
-            // line, whose X is fixed while Y is read from the other line. The lines (0,0)-(2,2)
-            // and (0,2)-(2,0) have k = 1, b = 0 and k = -1, b = 2, so x = 2/2 = 1 and y = 1.
+            // Equal slopes, or two vertical lines, return (-1, -1) as a marker. An infinite or NaN
+            // slope marks a vertical line, whose X is fixed while Y is read from the other line. The
+            // lines (0,0)-(2,2) and (0,2)-(2,0) have k = 1, b = 0 and k = -1, b = 2, so x = 2/2 = 1
+            // and y = 1.
             double dK1 = (p1.Y - p2.Y) / (p1.X - p2.X);
             double dK2 = (p11.Y - p22.Y) / (p11.X - p22.X);
-            if (dK1 == dK2)
+            if (dK1 == dK2 || double.IsInfinity(dK1) && double.IsInfinity(dK2))
             {
                 //平行线段
                 return new Point2f(-1, -1);
@@ -269,8 +273,9 @@ namespace DradaZo
             {
                 // The tangent of the angle between the lines comes from their slopes, and its sign
                 // follows the order of the lines. Perpendicular lines make 1 + k1·k2 zero, and the
-                // infinite ratio gives atan ±π/2 before ToDeg.
-                double dK = Math.Atan((dK1 - dK2) / (1 + dK1 * dK2));
+                // infinite ratio gives atan ±π/2 before ToDeg. A vertical line's infinite slope
+                // takes the ratio's limit, 1/k2 or -1/k1.
+                double dK = Math.Atan(double.IsInfinity(dK1) ? 1 / dK2 : double.IsInfinity(dK2) ? -1 / dK1 : (dK1 - dK2) / (1 + dK1 * dK2));
                 dK = Utility.ToDeg(dK);
                 return dK;
             }

@@ -592,8 +592,8 @@ namespace DradaZo
 
         /// <summary>
         /// Eliminates A in place to upper triangular form and multiplies its diagonal. B holds a
-        /// copy taken first and written back at the end, so A comes out unchanged. nS counts the row
-        /// swaps, and the factor (-1)^nS is applied once.
+        /// copy taken first and written back before it returns, so A comes out unchanged. nS counts
+        /// the row swaps, and the factor (-1)^nS is applied once.
         /// </summary>
         public double Det1(ref Matrix A)
         {
@@ -616,7 +616,7 @@ namespace DradaZo
                     {
                         if (A[h, i] == 0)
                             h++;
-                        if (A[h, i] != 0)
+                        if (h < A.Rows && A[h, i] != 0)
                         {
                             for (int j = 0; j < A.Cols; j++)
                             {
@@ -630,7 +630,10 @@ namespace DradaZo
                         }
                         else
                             if (h == A.Rows)//行列值为0
-                            return 0;
+                            {
+                                B.Equal(ref B, ref A);
+                                return 0;
+                            }
 
                     }
                 }
@@ -676,7 +679,7 @@ namespace DradaZo
                     {
                         if (A[h, i] == 0)
                             h++;
-                        if (A[h, i] != 0)
+                        if (h < A.Rows && A[h, i] != 0)
                         {
                             for (int j = 0; j < A.Cols; j++)
                             {

@@ -240,14 +240,14 @@ namespace DradaZo
       // 掩膜
       RotatedRect rotatedRect = new RotatedRect(ptfCnt, new Size2f((float)(radius * 2 + len1 + 10), (float)(radius * 2 + len1 + 10)), 0);
       Point2f[] rotatedPoints = rotatedRect.Points();
-      Mat mask = new Mat(src.Size(), MatType.CV_8UC1);
+      using Mat mask = new Mat(src.Size(), MatType.CV_8UC1);
       Point[] pointsroi = new Point[]{new Point(rotatedPoints[0].X, rotatedPoints[0].Y),
             new Point(rotatedPoints[1].X, rotatedPoints[1].Y),
             new Point(rotatedPoints[2].X, rotatedPoints[2].Y),
             new Point(rotatedPoints[3].X, rotatedPoints[3].Y)};
       Point[][] contours = new Point[][] { pointsroi };
       Cv2.FillPoly(mask, contours, new Scalar(255, 255, 255), LineTypes.Link8);
-      Mat roiImage = new Mat();
+      using Mat roiImage = new Mat();
       Cv2.BitwiseAnd(src, src, roiImage, mask);
 
       // 找到固定个点的坐标及角度信息

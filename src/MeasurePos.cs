@@ -22,14 +22,14 @@ namespace DradaZo
         {
             if (image.Empty()) return;
             if (image.Channels() > 1) Cv2.CvtColor(image, image, ColorConversionCodes.BGR2GRAY);
-            Mat rotM = Cv2.GetRotationMatrix2D(new Point2f((float)ptdCnt.X, (float)ptdCnt.Y), -angle, 1);	//计算二维旋转的仿射矩阵
+            using Mat rotM = Cv2.GetRotationMatrix2D(new Point2f((float)ptdCnt.X, (float)ptdCnt.Y), -angle, 1);	//计算二维旋转的仿射矩阵
             Cv2.WarpAffine(image, image, rotM, image.Size(), InterpolationFlags.Cubic | InterpolationFlags.WarpInverseMap);	//通过上一步长的仿射矩阵对原始图像进行仿射变换，获取旋转矫正过的图像
             double[,] pts = { { ptdCnt.X }, { ptdCnt.Y }, { 1 } };
-            Mat ptsMat = rotM * Mat.FromPixelData(3, 1, MatType.CV_64FC1, pts);
+            using Mat ptsMat = rotM * Mat.FromPixelData(3, 1, MatType.CV_64FC1, pts);
             double pt_X = ptsMat.At<double>(0, 0);
             double pt_Y = ptsMat.At<double>(1, 0);
             double[,] srcTri = { { 1, 0, pt_X - length1 * 0.5 }, { 0, 1, pt_Y - length2 * 0.5 } };//平移，长距离时需变小
-            Mat rotM2 = Mat.FromPixelData(2, 3, MatType.CV_64FC1, srcTri); //变换矩阵
+            using Mat rotM2 = Mat.FromPixelData(2, 3, MatType.CV_64FC1, srcTri); //变换矩阵
             Cv2.WarpAffine(image, image, rotM2, new OpenCvSharp.Size(length1, length2), InterpolationFlags.Cubic | InterpolationFlags.WarpInverseMap);	//通过上一步长的仿射矩阵对原始图像进行仿射变换，获取旋转矫正过的图像
         }
         /// <summary>
@@ -46,7 +46,7 @@ namespace DradaZo
             {
                 Cv2.CvtColor(image, image, ColorConversionCodes.BGR2GRAY);
             }
-            Cv2.GaussianBlur(image, image, new OpenCvSharp.Size(1, 3), sigma, 0, BorderTypes.Reflect101);
+            Cv2.GaussianBlur(image, image, new OpenCvSharp.Size(0, 1), sigma, 0, BorderTypes.Reflect101);
         }
         /// <summary>
         /// 根据一阶高斯滤波核对滤波后的矩阵 
@@ -565,7 +565,7 @@ namespace DradaZo
         {
             edgePts = new List<Point2f>();
             gradients = new List<double>();
-            Mat srcCopy = new Mat();
+            using Mat srcCopy = new Mat();
             int width, height;
             int len1count, len2count;
             int miny, maxy;

@@ -56,6 +56,7 @@ namespace DradaZo.Tests
                     Assert.Equal(a[i, j], b[i, j], 9);
             Assert.True(Al3D.ConvertPoseType(xyz, out double[] back, 0));
             Near(pose, back);
+            Assert.False(Al3D.ConvertPoseType(new double[6], out _));
         }
 
         [Fact]

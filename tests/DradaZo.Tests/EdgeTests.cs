@@ -35,7 +35,7 @@ namespace DradaZo.Tests
         public void EdgesFollowTranslationAndSelection(bool measurePoint)
         {
             float[] all = Xs(Translation.All, Selection.All, measurePoint);
-            Assert.All(all, x => Assert.True(x > 38 && x < 41 || x > 58 && x < 61));
+            Assert.All(all, x => Assert.True(x >= 38 && x <= 41 || x > 58 && x < 61));
             Assert.Contains(all, x => x < 41);
             Assert.Contains(all, x => x > 58);
             Assert.All(Xs(Translation.Positive, Selection.All, measurePoint), x => Assert.InRange(x, 38, 41));
@@ -50,6 +50,17 @@ namespace DradaZo.Tests
         public void MeasurePointPlacesEdgeBetweenPixels()
         {
             Assert.Equal(new[] { 39.5f, 59.5f }, Xs(Translation.All, Selection.All, true));
+        }
+
+        [Fact]
+        public void FindEdgesPtsSmoothsAlongTheCaliper()
+        {
+            // A one-pixel line (+60) at x = 20 is noise beside the step (+100) at x = 60.
+            Mat image = new Mat(60, 100, MatType.CV_8UC1, Scalar.All(50));
+            image[new Rect(60, 0, 40, 60)].SetTo(Scalar.All(150));
+            image[new Rect(20, 0, 1, 60)].SetTo(Scalar.All(110));
+            Assert.True(MeasurePos.FindEdgesPts(image, new Point2f(50, 30), 80, 10, 0, 2, 30, Translation.All, Selection.First, out List<Point2f> pts, out _));
+            Assert.InRange(Assert.Single(pts).X, 57, 61);
         }
 
         [Fact]

@@ -39,6 +39,8 @@ namespace DradaZo.Tests
             Assert.Equal(90, Metrology.GetIntersectAngleOfLines(new Point2f(0, 0), new Point2f(2, 2), new Point2f(0, 2), new Point2f(2, 0)), 6);
             Assert.Equal(45, Metrology.GetIntersectAngleOfLines(new Point2f(0, 0), new Point2f(1, 1), new Point2f(0, 0), new Point2f(1, 0)), 6);
             Assert.Equal(0, Metrology.GetIntersectAngleOfLines(new Point2f(0, 0), new Point2f(1, 1), new Point2f(0, 1), new Point2f(1, 2)));
+            Assert.Equal(45, Metrology.GetIntersectAngleOfLines(new Point2f(0, 0), new Point2f(0, 1), new Point2f(0, 0), new Point2f(1, 1)), 6);
+            Assert.Equal(-45, Metrology.GetIntersectAngleOfLines(new Point2f(0, 0), new Point2f(1, 1), new Point2f(0, 0), new Point2f(0, 1)), 6);
             Assert.Equal(45, Metrology.GetAngleOfLineAxisX(new Point2f(1, 1), new Point2f(0, 0)), 6);
             Assert.Equal(Math.PI / 4, Metrology.GetPhiOfLineAxisX(new Point2f(0, 0), new Point2f(1, 1)), 6);
         }
@@ -48,6 +50,7 @@ namespace DradaZo.Tests
         {
             Assert.Equal(5 / Math.Sqrt(2), Metrology.GetPointToLineDistance(new Point2f(0, 5), 1, 0), 6);
             Assert.Equal(3, Metrology.GetPointToLineDistance(new Point2f(4, 5), new Point2f(0, 2), new Point2f(6, 2)), 6);
+            Assert.Equal(3, Metrology.GetPointToLineDistance(new Point2f(5, 3), new Point2f(2, 0), new Point2f(2, 10)), 6);
         }
 
         [Fact]
@@ -70,7 +73,7 @@ namespace DradaZo.Tests
         public void EquinoxPointsOfLineAndCircle()
         {
             Metrology.GetEquinoxPointsOfLine(new Point2f(0, 0), new Point2f(10, 0), 4, out List<Point2f> linePoints);
-            Assert.Equal(new[] { new Point2f(1.25f, 0), new Point2f(3.75f, 0), new Point2f(6.25f, 0) }, linePoints);
+            Assert.Equal(new[] { new Point2f(1.25f, 0), new Point2f(3.75f, 0), new Point2f(6.25f, 0), new Point2f(8.75f, 0) }, linePoints);
             Metrology.GetEquinoxPointsOfLine(new Point2f(0, 0), new Point2f(10, 0), 0, out linePoints);
             Assert.Empty(linePoints);
 

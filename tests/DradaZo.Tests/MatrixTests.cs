@@ -54,6 +54,13 @@ namespace DradaZo.Tests
             Matrix swap2 = M(2, 2, 0, 1, 1, 0), swap3 = M(3, 3, 0, 1, 0, 1, 0, 0, 0, 0, 1);
             Assert.Equal(-1, swap2.Det1(ref swap2), 9);
             Assert.Equal(-1, swap3.Det1(ref swap3), 9);
+
+            // A column that is zero from the pivot down gives 0 and triangulates without a swap.
+            Matrix flat = M(3, 3, 1, 2, 3, 2, 4, 6, 3, 6, 10);
+            Assert.Equal(0, flat.Det1(ref flat));
+            Assert.Equal(new double[] { 1, 2, 3, 2, 4, 6, 3, 6, 10 }, flat.Values);
+            flat.Shangsanjiao(ref flat);
+            Assert.Equal(new double[] { 1, 2, 3, 0, 0, 0, 0, 0, 1 }, flat.Values);
         }
 
         [Fact]

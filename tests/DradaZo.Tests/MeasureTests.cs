@@ -62,7 +62,7 @@ namespace DradaZo.Tests
             Assert.InRange(DistanceToEdge(lineEnd), 0, 1);
             Assert.InRange(Metrology.GetPPDistance(lineStart, Metrology.GetFootPoint(start, new Point2f(0, 100), new Point2f(300, 190))), 0, 1);
             Assert.InRange(Metrology.GetPPDistance(lineEnd, Metrology.GetFootPoint(end, new Point2f(0, 100), new Point2f(300, 190))), 0, 1);
-            Assert.Equal(9, results.Count);
+            Assert.Equal(10, results.Count);
             Assert.All(results, Assert.True);
 
             Assert.True(Metrology.FindLine(Slant(), end, start, 40, 5, 1, 20, Translation.All, Selection.Strongest, 10, 0.7,
@@ -79,7 +79,7 @@ namespace DradaZo.Tests
                 out Point2f lineStart, out Point2f lineEnd, out List<bool> results));
             Assert.Equal(new Point2f(0, 0), lineStart);
             Assert.Equal(new Point2f(0, 0), lineEnd);
-            Assert.Equal(9, results.Count);
+            Assert.Equal(10, results.Count);
             Assert.All(results, Assert.False);
         }
     }
