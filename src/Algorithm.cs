@@ -1,8 +1,4 @@
-using KI.ProgramEx.ObjectValue;
-using KI.ProgramEx.XmlEx;
-using OpenCvSharp;
 using System;
-using System.Xml.Serialization;
 
 namespace DradaZo
 {

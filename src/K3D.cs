@@ -1,10 +1,6 @@
 using _3DTech;
-using KI.ProgramEx.ObjectValue;
-using OpenCvSharp;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.Eventing.Reader;
-using System.Drawing.Imaging;
 
 namespace DradaZo
 {

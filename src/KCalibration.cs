@@ -1,5 +1,3 @@
-using KI.ProgramEx.ObjectValue;
-using OpenCvSharp;
 using System;
 using System.Collections.Generic;
 
