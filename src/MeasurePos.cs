@@ -18,11 +18,11 @@ namespace DradaZo
         /// <param name="length2">采样区域长度2</param>
         /// <param name="angle">采样区域角度(0-90)</param>
         /// <param name="ptdCnt">采样区域中心点</param>
-        private static void GetProfieMat(ref Mat image, double length1, double length2, double angle, Point2f ptdCnt)
+        private static void GetProfileMat(ref Mat image, double length1, double length2, double angle, Point2f ptdCnt)
         {
             if (image.Empty()) return;
             if (image.Channels() > 1) Cv2.CvtColor(image, image, ColorConversionCodes.BGR2GRAY);
-            using Mat rotM = Cv2.GetRotationMatrix2D(new Point2f((float)ptdCnt.X, (float)ptdCnt.Y), -angle, 1);	//计算二维旋转的仿射矩阵
+            using Mat rotM = Cv2.GetRotationMatrix2D(ptdCnt, -angle, 1);	//计算二维旋转的仿射矩阵
             Cv2.WarpAffine(image, image, rotM, image.Size(), InterpolationFlags.Cubic | InterpolationFlags.WarpInverseMap);	//通过上一步长的仿射矩阵对原始图像进行仿射变换，获取旋转矫正过的图像
             double[,] pts = { { ptdCnt.X }, { ptdCnt.Y }, { 1 } };
             using Mat ptsMat = rotM * Mat.FromPixelData(3, 1, MatType.CV_64FC1, pts);
@@ -84,7 +84,7 @@ namespace DradaZo
         {
             edgePts = new List<Point2f>();
             gradients = new List<double>();
-            List<Point2f> pftlst = new List<Point2f>();//当前梯度中的边缘点
+            List<Point2f> candidatePts = new List<Point2f>();//当前梯度中的边缘点
             if (image.Empty())
                 return;
             if (image.Channels() > 1)
@@ -95,23 +95,23 @@ namespace DradaZo
             unsafe
             {
                 double* p = (double*)ptr.ToPointer();
-                pftlst.Clear();
+                candidatePts.Clear();
                 edgePts.Clear();
                 //首先过滤掉绝对值比阈值小的点
                 for (int ii = 0; ii < image.Cols; ii++)
                 {
                     double grade = Math.Abs(p[ii]);
                     if (grade >= threshold)
-                        pftlst.Add(new Point2f(ii, (float)p[ii]));
+                        candidatePts.Add(new Point2f(ii, (float)p[ii]));
                 }
                 int k = 0;
                 //仅保留边缘像素梯度为正或为负的像素点
                 if (translation == Translation.Positive)
                 {
-                    while (k < pftlst.Count)
+                    while (k < candidatePts.Count)
                     {
-                        if (pftlst[k].Y <= 0)
-                            pftlst.RemoveAt(k);
+                        if (candidatePts[k].Y <= 0)
+                            candidatePts.RemoveAt(k);
                         else
                             k++;
                     }
@@ -119,32 +119,32 @@ namespace DradaZo
                 }
                 else if (translation == Translation.Negative)
                 {
-                    while (k < pftlst.Count)
+                    while (k < candidatePts.Count)
                     {
-                        if (pftlst[k].Y > 0)
-                            pftlst.RemoveAt(k);
+                        if (candidatePts[k].Y > 0)
+                            candidatePts.RemoveAt(k);
                         else
                             k++;
                     }
                 }
-                if (pftlst.Count == 0)
+                if (candidatePts.Count == 0)
                 {
                     return;
                 }
                 //保留满足查找边缘条件的像素点
                 if (select == Selection.First)                  //第一个满足的像素点
                 {
-                    pftlst.RemoveRange(1, pftlst.Count - 1);
+                    candidatePts.RemoveRange(1, candidatePts.Count - 1);
                 }
                 else if (select == Selection.Last)              //最后一个满足的像素点
                 {
-                    pftlst.RemoveRange(0, pftlst.Count - 1);
+                    candidatePts.RemoveRange(0, candidatePts.Count - 1);
                 }
                 else if (select == Selection.Strongest)         //梯度的绝对值最大的像素点
                 {
                     Point2f ptdMaxGradient = new Point2f(0, 0);
                     double gradientMax = 0;
-                    foreach (Point2f ptd in pftlst)
+                    foreach (Point2f ptd in candidatePts)
                     {
                         if (Math.Abs(ptd.Y) >= gradientMax)
                         {
@@ -152,13 +152,13 @@ namespace DradaZo
                             gradientMax = Math.Abs(ptd.Y);
                         }
                     }
-                    pftlst.Clear();
-                    pftlst.Add(ptdMaxGradient);
+                    candidatePts.Clear();
+                    candidatePts.Add(ptdMaxGradient);
                 }
                 else if (select == Selection.Weakest)           //梯度的绝对值最小的像素点
                 {
                     Point2f ptdMinGradient = new Point2f(0, 1E+008f);
-                    foreach (Point2f ptd in pftlst)
+                    foreach (Point2f ptd in candidatePts)
                     {
                         if (Math.Abs(ptd.Y) <= ptdMinGradient.Y)
                         {
@@ -166,8 +166,8 @@ namespace DradaZo
                             ptdMinGradient.X = ptd.X;
                         }
                     }
-                    pftlst.Clear();
-                    pftlst.Add(ptdMinGradient);
+                    candidatePts.Clear();
+                    candidatePts.Add(ptdMinGradient);
                 }
                 //由于在旋转过的图像中寻找到的边缘点，需进一步得到未旋转前实际的边缘点坐标。
                 float x = 0;
@@ -175,11 +175,11 @@ namespace DradaZo
                 double slope = Algorithm.Metrology.GetLineSlope(ptdStart, ptdEnd);
                 double intercept = ptdStart.Y - slope * ptdStart.X;
                 double rad = Algorithm.Utility.ToRad(angle);
-                foreach (Point2f ptd in pftlst)//计算每个边缘点位置
+                foreach (Point2f ptd in candidatePts)//计算每个边缘点位置
                 {
                     if (double.IsInfinity(slope))//垂线
                     {
-                        x = (float)ptdStart.X;
+                        x = ptdStart.X;
                         y = (float)(ptdStart.Y + Math.Sin(rad) * ptd.X);
                     }
                     else // 非垂线
@@ -227,7 +227,7 @@ namespace DradaZo
                 Point2f ptStart; Point2f ptEnd;
                 int filterThreshold = (int)(threshold * (sigma * Math.Sqrt(2 * Math.PI)));//过滤掉边缘点过于相邻的点
                 Algorithm.Metrology.GetEndPointsOfLine(ptCnt, angle, length1, out ptStart, out ptEnd);
-                GetProfieMat(ref src, length1, length2, angle, ptCnt);//图像旋转矫正.根据线段信息获取线段区域图像剪影
+                GetProfileMat(ref src, length1, length2, angle, ptCnt);//图像旋转矫正.根据线段信息获取线段区域图像剪影
                 FilterMat(ref src, sigma);//图像滤波降噪-高斯卷积核滤波
                 GetGradientMat(ref src, sigma);//获取真实梯度值
                 GetEdgePoint(src, filterThreshold, translation, select, ptStart, ptEnd, angle, out edgePtds, out gradients);
@@ -250,18 +250,18 @@ namespace DradaZo
                 int xx0 = 0, yy0 = 0;
                 int xx1 = 0, yy1 = 0;
                 int xx2 = 0, yy2 = 0;
-                double tanValue, cosValue, sinValue;
-                double empty1, empty2, empty3, empty4, empty5, empty6;
+                double rad, cosValue, sinValue;
+                double cntX, cntY, cornerY0, cornerY1, ptX, ptY;
 
                 int countx = 0;
-                int modify = 0;
+                int row = 0;
                 len1div2 = (int)(length1 / 2);
                 len2div2 = (int)(length2 / 2);
-                tanValue = 3.141592653589793 * (0 - angle) / 180;
-                cosValue = Math.Cos(tanValue);
-                sinValue = Math.Sin(tanValue);
-                empty1 = cntpt2f.X;
-                empty2 = cntpt2f.Y;
+                rad = Math.PI * (0 - angle) / 180;
+                cosValue = Math.Cos(rad);
+                sinValue = Math.Sin(rad);
+                cntX = cntpt2f.X;
+                cntY = cntpt2f.Y;
                 // i,j为四个矩形顶点的坐标
                 if (angle > 0 && angle <= 90)
                 {
@@ -284,10 +284,10 @@ namespace DradaZo
                     xx1 = -len1div2; yy1 = len2div2;
                 }
                 //计算出矩阵在原图像中的顶点坐标（输出顶点就是矩形！）
-                empty3 = -sinValue * xx0 + cosValue * yy0 + empty2;
-                empty4 = -sinValue * xx1 + cosValue * yy1 + empty2;
-                miny = (int)empty3;
-                maxy = (int)empty4;
+                cornerY0 = -sinValue * xx0 + cosValue * yy0 + cntY;
+                cornerY1 = -sinValue * xx1 + cosValue * yy1 + cntY;
+                miny = (int)cornerY0;
+                maxy = (int)cornerY1;
                 //得到行数
                 int nump = maxy - miny + 1;
                 sortx = new List<int>[nump];
@@ -301,11 +301,11 @@ namespace DradaZo
                 {
                     for (yy2 = -len2div2; yy2 <= len2div2; yy2++)
                     {
-                        empty5 = cosValue * xx2 + sinValue * yy2 + empty1;
-                        empty6 = -sinValue * xx2 + cosValue * yy2 + empty2;
-                        pt2fs.Add(new Point2f((float)empty5, (float)empty6));//加入列表
-                        modify = (int)empty6 - miny;
-                        sortx[modify].Add(countx);
+                        ptX = cosValue * xx2 + sinValue * yy2 + cntX;
+                        ptY = -sinValue * xx2 + cosValue * yy2 + cntY;
+                        pt2fs.Add(new Point2f((float)ptX, (float)ptY));//加入列表
+                        row = (int)ptY - miny;
+                        sortx[row].Add(countx);
                         countx++;
                     }
                 }
@@ -436,14 +436,14 @@ namespace DradaZo
             return true;
         }
 
-        private static int FilterCandidatePts(List<Point2f> pt2faxis, List<double> gradients, double threshold, double sigma, out List<Point2f> candidatePt2fs, out List<double> candidateGadients)
+        private static int FilterCandidatePts(List<Point2f> pt2faxis, List<double> gradients, double threshold, double sigma, out List<Point2f> candidatePt2fs, out List<double> candidateGradients)
         {
             candidatePt2fs = new List<Point2f>();
-            candidateGadients = new List<double>();
+            candidateGradients = new List<double>();
             int maxCount = (int)sigma + 1;
             int maxIndex;
             double grad1, grad2;
-            double distancetMin;      //存放最小距离  
+            double distanceMin;      //存放最小距离  
             bool flag1 = false;       //if (flag1 == true) 代表该点不是伪边缘点判定；flag1 == fasle 代表该点是伪边缘点 
             for (int i = 0; i < pt2faxis.Count; i++)
             {
@@ -461,8 +461,8 @@ namespace DradaZo
                         {
                             if ((grad1 / grad2) < 0)
                             {
-                                distancetMin = Math.Sqrt((pt2faxis[i].X - pt2faxis[j].X) * (pt2faxis[i].X - pt2faxis[j].X) + (pt2faxis[i].Y - pt2faxis[j].Y) * (pt2faxis[i].Y - pt2faxis[j].Y));
-                                if (distancetMin < sigma)
+                                distanceMin = Math.Sqrt((pt2faxis[i].X - pt2faxis[j].X) * (pt2faxis[i].X - pt2faxis[j].X) + (pt2faxis[i].Y - pt2faxis[j].Y) * (pt2faxis[i].Y - pt2faxis[j].Y));
+                                if (distanceMin < sigma)
                                 {
                                     flag1 = false;
                                     break;
@@ -473,11 +473,11 @@ namespace DradaZo
                     if (flag1)
                     {
                         candidatePt2fs.Add(new Point2f(pt2faxis[i].X, pt2faxis[i].Y));
-                        candidateGadients.Add(grad1);
+                        candidateGradients.Add(grad1);
                     }
                 }
             }
-            return candidateGadients.Count;
+            return candidateGradients.Count;
         }
 
         private static int GetEdgePoint(ref List<Point2f> candidatePt2fs, ref List<double> gradients, Translation translation, Selection select)
@@ -599,7 +599,7 @@ namespace DradaZo
             {
                 num = GetEdgePoint(ref edgePts, ref gradients, translation, select);
             }
-            return num > 0 ? true : false;
+            return num > 0;
         }
 
         #endregion
