@@ -14,9 +14,9 @@ namespace DradaZo
     /// <param name="points">点集</param>
     /// <param name="sigma">阈值</param>
     /// <param name="exceptPoints">离群点</param>
-    static void RansacCircleFiler(List<Point2f> points, ref List<Point2f> exceptPoints, double sigma = 1)
+    static void RansacCircleFilter(List<Point2f> points, ref List<Point2f> exceptPoints, double sigma = 1)
     {
-      uint pointsNum = (uint)points.Count;
+      int pointsNum = points.Count;
 
       // 拟合圆线性方程需要至少3个点
       if (pointsNum < 3) return;
@@ -40,9 +40,9 @@ namespace DradaZo
         Point2f pts1 = new Point2f(0f, 0f), pts2 = new Point2f(0f, 0f), pts3 = new Point2f(0f, 0f);
         while (true)
         {
-          sampleP1 = rng.Uniform(0, (int)pointsNum);
-          sampleP2 = rng.Uniform(0, (int)pointsNum);
-          sampleP3 = rng.Uniform(0, (int)pointsNum);
+          sampleP1 = rng.Uniform(0, pointsNum);
+          sampleP2 = rng.Uniform(0, pointsNum);
+          sampleP3 = rng.Uniform(0, pointsNum);
           // 三个点不能相同
           if (sampleP1 != sampleP2 && sampleP1 != sampleP3 && sampleP2 != sampleP3
             && points[sampleP1].Y != points[sampleP2].Y && points[sampleP1].Y != points[sampleP3].Y)
@@ -74,7 +74,7 @@ namespace DradaZo
         // 步骤二：统计阈值内的点
         double inliers = 0;
         tempExceptionPoints.Clear();
-        for (int i = 0; i < (int)pointsNum; i++)
+        for (int i = 0; i < pointsNum; i++)
         {
           // 计算距离范围
           double err = circleR - Metrology.GetPPDistance(points[i], circleCpt);
@@ -179,7 +179,7 @@ namespace DradaZo
     {
       ptfCnt = default;
       radius = 0;
-      if (points.Count() < 3)
+      if (points.Count < 3)
         return false;
       double sumX = 0.0;
       double sumY = 0.0;
@@ -257,19 +257,18 @@ namespace DradaZo
 
       // 对所有的点做边缘检测
       List<Point2f> edgePoints = new List<Point2f>();
-      List<double> angles = new List<double>();
+      List<double> gradients = new List<double>();
       List<Point2f> ptsResult = new List<Point2f>();
-      List<Point2f> ptsResultExceptions = new List<Point2f>();
-      List<double> anglesResult = new List<double>();
+      List<double> gradientsResult = new List<double>();
       bool mResult = false;
       for (int i = 0; i < ptsEquinox.Count; i++)
       {
         mResult = MeasurePos.FindEdgesPts(src, ptsEquinox[i], len1, len2, angleList[i], sigma, threshold,
-          translation, select, out ptsResult, out anglesResult);
+          translation, select, out ptsResult, out gradientsResult);
         if (mResult)
         {
           edgePoints.AddRange(ptsResult);
-          angles.AddRange(anglesResult);
+          gradients.AddRange(gradientsResult);
         }
         mResults.Add(mResult);
       }
@@ -285,7 +284,7 @@ namespace DradaZo
       // ransac滤除外点
       List<Point2f> exceptionPoints = new List<Point2f>();
       if (edgePoints.Count > 0)
-        RansacCircleFiler(edgePoints, ref exceptionPoints, scale);
+        RansacCircleFilter(edgePoints, ref exceptionPoints, scale);
 
       // 剔除外点
       foreach (Point2f p in exceptionPoints)
