@@ -92,20 +92,18 @@ namespace DradaZo
             float y;
             float z;
             // 响应极小值要求对象
-            List<Point2f> pt2fs1 = new List<Point2f>();
-            List<Point2f> pt2fs2 = new List<Point2f>();
-            List<Point2f> pt2fs3 = new List<Point2f>();
+            List<Point2f> minPts = new List<Point2f>();
+            List<Point2f> maxPts = new List<Point2f>();
+            List<Point2f> saddlePts = new List<Point2f>();
 
-            List<double> val1 = new List<double>();
-            List<double> val2 = new List<double>();
-            List<double> val3 = new List<double>();
+            List<double> minValues = new List<double>();
+            List<double> maxValues = new List<double>();
+            List<double> saddleValues = new List<double>();
 
             double[,] hessianmat = new double[2,2];
 
-            double[] real;
-            double[] imaginary;
             double min;
-            int issubpixel = -2;
+            int pointType = -2;
             width = xyderivate.Width;
             height = xyderivate.Height;
 
@@ -129,30 +127,29 @@ namespace DradaZo
                         hessianmat[0, 1] = z;
                         hessianmat[1, 0] = z;
                         hessianmat[1, 1] = y;
-                        Eigen(hessianmat, 100, 0.0001, out real, out imaginary);
-                        issubpixel = HessianEigen(hessianmat, 100, 0.0001, thresh, out min);
-                        if (issubpixel == 0)
+                        pointType = HessianEigen(hessianmat, 100, 0.0001, thresh, out min);
+                        if (pointType == 0)
                         {
-                            pt2fs3.Add(new Point2f(j, i));
-                            val3.Add(min);
+                            saddlePts.Add(new Point2f(j, i));
+                            saddleValues.Add(min);
                         }
-                        else if (issubpixel == -1)
+                        else if (pointType == -1)
                         {
-                            pt2fs1.Add(new Point2f(j, i));
-                            val1.Add(min);
+                            minPts.Add(new Point2f(j, i));
+                            minValues.Add(min);
                         }
-                        else if (issubpixel == 1)
+                        else if (pointType == 1)
                         {
-                            pt2fs2.Add(new Point2f(j, i));
-                            val2.Add(min);
+                            maxPts.Add(new Point2f(j, i));
+                            maxValues.Add(min);
                         }
                     }
                 }
             }
             //获取每个极小值的坐标重心
-            CalculateXyCenter(pt2fs1, val1, out pt2fsmin);
-            CalculateXyCenter(pt2fs2, val2, out pt2fsmax);
-            CalculateXyCenter(pt2fs3, val3, out pt2fsaddles);
+            CalculateXyCenter(minPts, minValues, out pt2fsmin);
+            CalculateXyCenter(maxPts, maxValues, out pt2fsmax);
+            CalculateXyCenter(saddlePts, saddleValues, out pt2fsaddles);
         }
 
         /// <summary>
@@ -165,7 +162,7 @@ namespace DradaZo
         /// <param name="min"></param>特征值最小值
         public int HessianEigen(double[,] hessianmat, int maxTimes, double precision, double value, out double min)
         {
-            int issubpixel = -2;
+            int pointType = -2;
             min = 0;
             double[] real;
             double[] imaginary;
@@ -174,17 +171,17 @@ namespace DradaZo
             min = Math.Min(Math.Abs(real[0]),Math.Abs(real[1]));
             if (min > value)//阈值越大，内部区域需要越厚实
             {
-                issubpixel = 0;
+                pointType = 0;
                 if (real[0] < 0 && real[1] < 0)
                 {
-                    issubpixel = 1;
+                    pointType = 1;
                 }
                 else if (real[0] > 0 && real[1] > 0)
                 {
-                    issubpixel = -1;
+                    pointType = -1;
                 }
             }
-            return issubpixel;
+            return pointType;
         }
         /// <summary>
         /// 方阵特征值计算
