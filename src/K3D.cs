@@ -114,9 +114,9 @@ namespace DradaZo
                 for (int i = 0; i < 3; i++)
                     hommat3d[i, 3] = pose[i];
 
-                double rx = Algorithm.Utility.ToRad(pose[3]); ;
-                double ry = Algorithm.Utility.ToRad(pose[4]); ;
-                double rz = Algorithm.Utility.ToRad(pose[5]); ;
+                double rx = Algorithm.Utility.ToRad(pose[3]);
+                double ry = Algorithm.Utility.ToRad(pose[4]);
+                double rz = Algorithm.Utility.ToRad(pose[5]);
 
                 //ZYX位姿
                 if (Math.Abs(pose[6] - 0) < 1e-6)
@@ -270,11 +270,10 @@ namespace DradaZo
         /// <returns></returns>
         public bool ConvertPoseType(double[] pose1, out double[] pose2, int type = 0)
         {
-            double[] localpose = pose1;
             pose2 = new double[7];
             double[,] hommat3d;
 
-            if (!PoseToHomMat3d(localpose, out hommat3d))
+            if (!PoseToHomMat3d(pose1, out hommat3d))
                 return false;
 
             return HomMat3dToPose(hommat3d, out pose2, type);
@@ -340,7 +339,7 @@ namespace DradaZo
         {
             poseinverse = new double[7];
 
-            double[,] hommat3d = new double[4, 4];
+            double[,] hommat3d;
             PoseToHomMat3d(pose, out hommat3d);
 
             double[,] hominverse;

@@ -17,7 +17,6 @@ namespace DradaZo
         /// <param name="hommat2d"></param>
         public void VectorAngleToRigidXY(double cntx, double cnty, double angle, out List<double> hommat2d)
         {
-            hommat2d = new List<double> { 1, 0, 0, 0, 0, 0, 0, 1, 0 };
             double cosrad, sinrad, r02, r12;
             
             double rad = Algorithm.Utility.ToRad(angle);

@@ -23,11 +23,11 @@ namespace DradaZo
             {
                 mat = Mat.FromPixelData(image.Height, image.Width, MatType.CV_8UC1, image.IntPtrData, 0);
             }
-            else if (image.PixelFormat == System.Drawing.Imaging.PixelFormat.Format24bppRgb)
+            else if (image.PixelFormat == PixelFormat.Format24bppRgb)
             {
                 mat = Mat.FromPixelData(image.Height, image.Width, MatType.CV_8UC3, image.IntPtrData, 0);
             }
-            else if (image.PixelFormat == System.Drawing.Imaging.PixelFormat.Format32bppArgb)
+            else if (image.PixelFormat == PixelFormat.Format32bppArgb)
             {
                 mat = Mat.FromPixelData(image.Height, image.Width, MatType.CV_8UC4, image.IntPtrData, 0);
             }

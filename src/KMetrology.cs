@@ -29,15 +29,13 @@ namespace DradaZo
         public double GetPPDistance(Point2f p1, Point2f p2)
         {
             // Euclidean distance; (0,0) and (3,4) give 5.
-            double len = Math.Sqrt(Math.Pow(p1.X - p2.X, 2) + Math.Pow(p1.Y - p2.Y, 2));
-            return len;
+            return Math.Sqrt(Math.Pow(p1.X - p2.X, 2) + Math.Pow(p1.Y - p2.Y, 2));
         }
 
         public Point2f GetPPCenter(Point2f p1, Point2f p2)
         {
             // Midpoint in float; (1,2) and (3,6) give (2,4).
-            Point2f cnt = new Point2f((p1.X + p2.X) * 0.5f, (p1.Y + p2.Y) * 0.5f);
-            return cnt;
+            return new Point2f((p1.X + p2.X) * 0.5f, (p1.Y + p2.Y) * 0.5f);
         }
 
         /// <summary>
@@ -123,7 +121,6 @@ namespace DradaZo
                 return;
             }
 
-            equinoxPoints.Clear();
             float xMove = (ptdEnd.X - ptdStart.X) / equinoxNums;
             float yMove = (ptdEnd.Y - ptdStart.Y) / equinoxNums;
 
@@ -345,10 +342,9 @@ namespace DradaZo
         /// </summary>
         public bool FindEdgePts(Mat src, Point2f ptfCnt, double length1, double length2, double angle, double sigma, int threshold, Translation translation, Selection select, out List<Point2f> edgePts)
         {
-            List<double> amps = new List<double>();
             // edgePts comes straight from MeasurePos.MeasurePoint, and true is returned whatever
             // it finds.
-            MeasurePos.MeasurePoint(src, ptfCnt, length1, length2, angle, sigma, threshold, translation, select, out edgePts, out amps);
+            MeasurePos.MeasurePoint(src, ptfCnt, length1, length2, angle, sigma, threshold, translation, select, out edgePts, out _);
             return true;
         }
 

@@ -4,7 +4,6 @@ namespace DradaZo
   {
     public KProcess()
     {
-      return;
     }
   }
 }

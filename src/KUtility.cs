@@ -28,8 +28,7 @@ namespace DradaZo
       //绘制箭头
       Cv2.Line(image, (int)p1.X, (int)p1.Y, (int)p2.X, (int)p2.Y, color, thickness, LineTypes.AntiAlias);
       RotatedRect rect = new RotatedRect(new Point2f((float)p2.X, (float)p2.Y), new Size2f(size, size * 0.5), (float)angle);
-      Point2f[] points = new Point2f[4];
-      points = rect.Points();
+      Point2f[] points = rect.Points();
       if (angle >= 0 && p1.X <= p2.X || angle < 0 && p1.X <= p2.X)
       {
         Cv2.Line(image, (int)p2.X, (int)p2.Y, (int)points[0].X, (int)points[0].Y, color, thickness, LineTypes.AntiAlias);
@@ -48,16 +47,14 @@ namespace DradaZo
         return;
 
       RotatedRect rect = new RotatedRect(new Point2f((float)p.X, (float)p.Y), new Size2f(size, size * 0.5), (float)angle);
-      Point2f[] points = new Point2f[4];
-      points = rect.Points();
+      Point2f[] points = rect.Points();
       Cv2.Line(image, (int)points[0].X, (int)points[0].Y, (int)points[2].X, (int)points[2].Y, color, thickness, LineTypes.AntiAlias);
       Cv2.Line(image, (int)points[1].X, (int)points[1].Y, (int)points[3].X, (int)points[3].Y, color, thickness, LineTypes.AntiAlias);
     }
 
     public void DrawRectangle(ref Mat image, RotatedRect rect, Scalar color, int thickness = 1)
     {
-      Point2f[] points = new Point2f[4];
-      points = rect.Points();
+      Point2f[] points = rect.Points();
       for (int i = 0; i < 4; i++)
       {
         Cv2.Line(image, (int)points[i].X, (int)points[i].Y, (int)points[(i + 1) % 4].X, (int)points[(i + 1) % 4].Y, color, thickness, LineTypes.AntiAlias);

@@ -510,8 +510,6 @@ namespace DradaZo
         public string Outt(ref Matrix A, string format)
         {
             string str = null;
-            string test = null;
-            test = "{0:" + format + "}";
             for (int i = 0; i < A.Rows; i++)
             {
                 for (int j = 0; j < A.Cols; j++)
