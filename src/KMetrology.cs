@@ -160,12 +160,12 @@ namespace DradaZo
             {
                 return -1;
             }
-            var dirctinVec = p2 - p1;
+            var directionVec = p2 - p1;
             // A vertical direction is handled on its own: +90 when the Y difference is positive,
             // -90 otherwise.
-            if (dirctinVec.X == 0f)
+            if (directionVec.X == 0f)
             {
-                if (dirctinVec.Y > 0f)
+                if (directionVec.Y > 0f)
                 {
                     return 90;
                 }
@@ -177,7 +177,7 @@ namespace DradaZo
             // The acos argument X²/(X·|v|) reduces to X/|v|, the cosine to the X axis, so acos
             // gives 0 to π. Flipping the sign when p1.Y > p2.Y extends the result to both sides;
             // p2 - p1 = (1,1) gives acos(1/√2).
-            double angle = Utility.ToDeg(Math.Acos(Math.Pow(dirctinVec.X, 2) / (dirctinVec.X * Math.Sqrt((Math.Pow(dirctinVec.X, 2) + Math.Pow(dirctinVec.Y, 2))))));
+            double angle = Utility.ToDeg(Math.Acos(Math.Pow(directionVec.X, 2) / (directionVec.X * Math.Sqrt((Math.Pow(directionVec.X, 2) + Math.Pow(directionVec.Y, 2))))));
             if (p1.Y > p2.Y)
             {
                 angle = -angle;

@@ -525,10 +525,10 @@ namespace DradaZo
         {
             // Fills A in row-major order from arr; arr needs at least Rows*Cols entries.
             int i, j;
-            int xiao = 0;
+            int index = 0;
             for (i = 0; i < A.Rows; i++)
                 for (j = 0; j < A.Cols; j++)
-                    A[i, j] = arr[xiao++];
+                    A[i, j] = arr[index++];
         }
 
         // ****** 求矩阵的伴随矩阵 *******
