@@ -257,7 +257,6 @@ namespace DradaZo
 
       // 对所有的点做边缘检测
       List<Point2f> edgePoints = new List<Point2f>();
-      List<double> gradients = new List<double>();
       List<Point2f> ptsResult = new List<Point2f>();
       List<double> gradientsResult = new List<double>();
       bool mResult = false;
@@ -266,10 +265,7 @@ namespace DradaZo
         mResult = MeasurePos.FindEdgesPts(src, ptsEquinox[i], len1, len2, angleList[i], sigma, threshold,
           translation, select, out ptsResult, out gradientsResult);
         if (mResult)
-        {
           edgePoints.AddRange(ptsResult);
-          gradients.AddRange(gradientsResult);
-        }
         mResults.Add(mResult);
       }
 
