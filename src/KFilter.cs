@@ -358,23 +358,23 @@ namespace DradaZo
             pts = new List<Point2f>();
             if (xys.Count == 0)
                 return;
-            List<Point2f> lis2 = new List<Point2f>(xys);
-            List<double> values2 = new List<double>(values);
+            List<Point2f> remainingPts = new List<Point2f>(xys);
+            List<double> remainingValues = new List<double>(values);
             List<List<Point2f>> lists = new List<List<Point2f>>();
             List<List<double>> valuelists = new List<List<double>>();
             bool done = true;
-            while (lis2.Count > 0)
+            while (remainingPts.Count > 0)
             {
                 done = false;
                 for (int i = 0; i < lists.Count; i++)
                 {
                     for (int j = 0; j < lists[i].Count; j++)
                     {
-                        if (Math.Sqrt((lis2[0].X - lists[i][j].X) * (lis2[0].X - lists[i][j].X) + (lis2[0].Y - lists[i][j].Y) * (lis2[0].Y - lists[i][j].Y)) < 3)
+                        if (Math.Sqrt((remainingPts[0].X - lists[i][j].X) * (remainingPts[0].X - lists[i][j].X) + (remainingPts[0].Y - lists[i][j].Y) * (remainingPts[0].Y - lists[i][j].Y)) < 3)
                         {
                             done = true;
-                            lists[i].Add(new Point2f(lis2[0].X, lis2[0].Y));
-                            valuelists[i].Add(values2[0]);
+                            lists[i].Add(new Point2f(remainingPts[0].X, remainingPts[0].Y));
+                            valuelists[i].Add(remainingValues[0]);
                             break;
                         }
                     }
@@ -386,12 +386,12 @@ namespace DradaZo
                 if (!done)
                 {
                     lists.Add(new List<Point2f>());
-                    lists[lists.Count - 1].Add(new Point2f(lis2[0].X, lis2[0].Y));
+                    lists[lists.Count - 1].Add(new Point2f(remainingPts[0].X, remainingPts[0].Y));
                     valuelists.Add(new List<double>());
-                    valuelists[valuelists.Count - 1].Add(values2[0]);
+                    valuelists[valuelists.Count - 1].Add(remainingValues[0]);
                 }
-                lis2.RemoveAt(0);
-                values2.RemoveAt(0);
+                remainingPts.RemoveAt(0);
+                remainingValues.RemoveAt(0);
             }
             for (int i = 0; i < lists.Count; i++)
             {
