@@ -444,14 +444,14 @@ namespace DradaZo
             int maxIndex;
             double grad1, grad2;
             double distanceMin;      //存放最小距离  
-            bool flag1 = false;       //if (flag1 == true) 代表该点不是伪边缘点判定；flag1 == fasle 代表该点是伪边缘点 
+            bool isEdge = false;       //isEdge == true 代表该点不是伪边缘点；isEdge == false 代表该点是伪边缘点
             for (int i = 0; i < pt2faxis.Count; i++)
             {
-                flag1 = false;
+                isEdge = false;
                 grad1 = gradients[i];
                 if (Math.Abs(grad1) >= threshold)//求大于阈值的梯度
                 {
-                    flag1 = true;
+                    isEdge = true;
                     //生成最大索引值
                     maxIndex = i + maxCount < pt2faxis.Count ? i + maxCount : pt2faxis.Count - 1;
                     for (int j = i + 1; j <= maxIndex; j++)      //剔除伪边缘点
@@ -464,13 +464,13 @@ namespace DradaZo
                                 distanceMin = Math.Sqrt((pt2faxis[i].X - pt2faxis[j].X) * (pt2faxis[i].X - pt2faxis[j].X) + (pt2faxis[i].Y - pt2faxis[j].Y) * (pt2faxis[i].Y - pt2faxis[j].Y));
                                 if (distanceMin < sigma)
                                 {
-                                    flag1 = false;
+                                    isEdge = false;
                                     break;
                                 }
                             }
                         }
                     }
-                    if (flag1)
+                    if (isEdge)
                     {
                         candidatePt2fs.Add(new Point2f(pt2faxis[i].X, pt2faxis[i].Y));
                         candidateGradients.Add(grad1);
