@@ -569,7 +569,7 @@ namespace DradaZo
             int width, height;
             int len1count, len2count;
             int miny, maxy;
-            List<Point2f> cntlines = new List<Point2f>();
+            List<Point2f> caliperPts = new List<Point2f>();
             List<Point2f> pt2faxis = new List<Point2f>();
             List<int>[] sortx;
             double[] ptfvalues;
@@ -587,10 +587,10 @@ namespace DradaZo
             len1count = (int)(length1 / 2) * 2 + 1;//采样区域点数
             len2count = (int)(length2 / 2) * 2 + 1;//采样区域点数
             GetCaliperPoints(ptfCnt, length1, length2, angle,
-                             out miny, out maxy, out cntlines, out sortx);
-            GetCaliperPointsValue(srcCopy, miny, maxy, cntlines, sortx,
+                             out miny, out maxy, out caliperPts, out sortx);
+            GetCaliperPointsValue(srcCopy, miny, maxy, caliperPts, sortx,
                               out ptfvalues);
-            CalculateGradient(cntlines, ptfvalues, width, height, len1count, len2count,
+            CalculateGradient(caliperPts, ptfvalues, width, height, len1count, len2count,
                               out pt2faxis, out listGradient);
             num = FilterCandidatePts(pt2faxis, listGradient,
                             threshold, sigma,
