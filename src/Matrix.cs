@@ -719,19 +719,19 @@ namespace DradaZo
             int i = 0, j = 0;
             double Temp;
             int m = 0, n = 0;
-            double Criterion;
+            double pivot;
             m = Array.GetLength(0);
             n = Array.GetLength(1);
             //创建大的矩阵
-            double[,] arrays = new double[2 * m + 1, 2 * n + 1];
-            double[,] arrays1;
+            double[,] augmented = new double[2 * m + 1, 2 * n + 1];
+            double[,] inverse;
             //初始化大的矩阵             
             for (i = 0; i < 2 * m + 1; i++)
             {
                 j = 0;
                 while (j < 2 * n + 1)
                 {
-                    arrays[i, j] = 0;
+                    augmented[i, j] = 0;
                     j++;
                 }
             }
@@ -741,7 +741,7 @@ namespace DradaZo
                 j = 0;
                 while (j < n)
                 {
-                    arrays[i, j] = Array[i, j];
+                    augmented[i, j] = Array[i, j];
                     j++;
                 }
             }
@@ -752,11 +752,11 @@ namespace DradaZo
                 {
                     if (j - i == m)
                     {
-                        arrays[i, j] = 1;
+                        augmented[i, j] = 1;
                     }
                     else
                     {
-                        arrays[i, j] = 0;
+                        augmented[i, j] = 0;
                     }
                 }
             }
@@ -765,53 +765,53 @@ namespace DradaZo
             // first lower row that is nonzero in column i. For example, [[2,0],[0,4]] gives [[0.5,0],[0,0.25]].
             for (i = 0; i < m; i++)
             {
-                for (int r = i + 1; arrays[i, i] == 0 && r < m; r++)
+                for (int r = i + 1; augmented[i, i] == 0 && r < m; r++)
                 {
-                    if (arrays[r, i] != 0)
+                    if (augmented[r, i] != 0)
                     {
                         for (int p = 0; p < 2 * n; p++)
                         {
-                            Temp = arrays[i, p];
-                            arrays[i, p] = arrays[r, p];
-                            arrays[r, p] = Temp;
+                            Temp = augmented[i, p];
+                            augmented[i, p] = augmented[r, p];
+                            augmented[r, p] = Temp;
                         }
                     }
                 }
                 //保存矩阵的主对角线的元素，以便进行后续的计算
-                if (arrays[i, i] != 1)
+                if (augmented[i, i] != 1)
                 {
-                    Criterion = arrays[i, i];
-                    arrays[i, i] = 1;
+                    pivot = augmented[i, i];
+                    augmented[i, i] = 1;
                     for (j = i + 1; j < 2 * n; j++)
                     {
-                        arrays[i, j] = arrays[i, j] / Criterion;
+                        augmented[i, j] = augmented[i, j] / pivot;
                     }
                 }
                 for (int k = 0; k < m; k++)
                 {
                     if (k != i)
                     {
-                        Temp = arrays[k, i];
+                        Temp = augmented[k, i];
                         //初等变行变换
                         for (int p = 0; p < 2 * n; p++)
                         {
-                            arrays[k, p] = arrays[k, p] - Temp * arrays[i, p];
+                            augmented[k, p] = augmented[k, p] - Temp * augmented[i, p];
                         }
                     }
                 }
             }
             //求矩阵的逆
-            arrays1 = new double[m, n];
+            inverse = new double[m, n];
             // Copies columns n to 2n-1 into an m×n result; for a 2×2 input, result[0, 1] comes
-            // from arrays[0, 3].
+            // from augmented[0, 3].
             for (i = 0; i < m; i++)
             {
                 for (j = n; j < 2 * n; j++)
                 {
-                    arrays1[i, j - n] = arrays[i, j];
+                    inverse[i, j - n] = augmented[i, j];
                 }
             }
-            return arrays1;
+            return inverse;
         }
 
         #endregion
