@@ -56,15 +56,15 @@ namespace DradaZo
                 }
                 #endregion
 
-                using Mat derivative1 = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
-                using Mat derivative2 = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
-                using Mat derivative3 = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
+                using Mat derivativexx = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
+                using Mat derivativeyy = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
+                using Mat derivativexy = new Mat(height, width, MatType.CV_32FC1, new Scalar(0));
 
-                Cv2.Filter2D(gray, derivative1, derivative1.Depth(), kernelxx, null, 0, BorderTypes.Reflect101);
-                Cv2.Filter2D(gray, derivative2, derivative2.Depth(), kernelyy, null, 0, BorderTypes.Reflect101);
-                Cv2.Filter2D(gray, derivative3, derivative3.Depth(), kernelxy, null, 0, BorderTypes.Reflect101);
+                Cv2.Filter2D(gray, derivativexx, derivativexx.Depth(), kernelxx, null, 0, BorderTypes.Reflect101);
+                Cv2.Filter2D(gray, derivativeyy, derivativeyy.Depth(), kernelyy, null, 0, BorderTypes.Reflect101);
+                Cv2.Filter2D(gray, derivativexy, derivativexy.Depth(), kernelxy, null, 0, BorderTypes.Reflect101);
                 //分析二阶导数，得出响应的点并求中心
-                AnalysisDerivateValue(derivative1, derivative2, derivative3, size,thres, out pt2fsmin, out pt2fsmax, out pt2fsaddles);
+                AnalysisDerivateValue(derivativexx, derivativeyy, derivativexy, size,thres, out pt2fsmin, out pt2fsmax, out pt2fsaddles);
             }
             catch 
             { }
