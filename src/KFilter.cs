@@ -88,9 +88,9 @@ namespace DradaZo
 
             int width;
             int height;
-            float x;
-            float y;
-            float z;
+            float xx;
+            float yy;
+            float xy;
             // 响应极小值要求对象
             List<Point2f> minPts = new List<Point2f>();
             List<Point2f> maxPts = new List<Point2f>();
@@ -116,17 +116,17 @@ namespace DradaZo
             {
                 for (int j = size; j < width - size; j++)
                 {
-                    x = (pxxder + i * width)[j];
-                    y = (pyyder + i * width)[j];
-                    z = (pxyder + i * width)[j];
+                    xx = (pxxder + i * width)[j];
+                    yy = (pyyder + i * width)[j];
+                    xy = (pxyder + i * width)[j];
 
                     //阈值选择
-                    if (x > thresh - 2 || y >thresh-2 || z > thresh-2)
+                    if (xx > thresh - 2 || yy >thresh-2 || xy > thresh-2)
                     {
-                        hessianmat[0, 0] = x;
-                        hessianmat[0, 1] = z;
-                        hessianmat[1, 0] = z;
-                        hessianmat[1, 1] = y;
+                        hessianmat[0, 0] = xx;
+                        hessianmat[0, 1] = xy;
+                        hessianmat[1, 0] = xy;
+                        hessianmat[1, 1] = yy;
                         pointType = HessianEigen(hessianmat, 100, 0.0001, thresh, out min);
                         if (pointType == 0)
                         {
