@@ -329,32 +329,32 @@ namespace DradaZo
             try
             {
                 int countx = 0;
-                int num1src = -1;
-                int xx1src = 0;
+                int row = -1;
+                int col = 0;
                 int width = src.Width;
                 int height = src.Height;
                 for (int yy = miny; yy <= maxy; yy++)
                 {
-                    num1src++;
+                    row++;
                     if (yy < 0 || yy >= height - 1)
                     {
-                        for (int k = 0; k < sortx[num1src].Count; k++)
+                        for (int k = 0; k < sortx[row].Count; k++)
                         {
-                            countx = sortx[num1src][k];
+                            countx = sortx[row][k];
                             pt2fvalues[countx] = 0;
                         }
                         continue;
                     }
                     var img = src.Ptr(yy);
                     byte* pImage = (byte*)img.ToPointer();
-                    for (int k = 0; k < sortx[num1src].Count; k++)
+                    for (int k = 0; k < sortx[row].Count; k++)
                     {
-                        countx = sortx[num1src][k];
-                        xx1src = (int)pt2fs[countx].X;
-                        if (xx1src < 0 || xx1src >= width - 1)
+                        countx = sortx[row][k];
+                        col = (int)pt2fs[countx].X;
+                        if (col < 0 || col >= width - 1)
                             pt2fvalues[countx] = 0;
                         else
-                            pt2fvalues[countx] = pImage[xx1src];
+                            pt2fvalues[countx] = pImage[col];
                     }
                 }
             }
