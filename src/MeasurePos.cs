@@ -378,13 +378,13 @@ namespace DradaZo
                 double value = 0;
                 float xx1 = 0, yy1 = 0;
                 double value1 = 0;
-                int record = 0;
+                int insideCount = 0;
                 //按行卷积
                 for (int i = 0; i < len1count; i++)
                 {
                     coor1 = 0;
                     coor2 = 0;
-                    record = 0;
+                    insideCount = 0;
                     value = 0;
                     for (int j = 0; j < len2count; j++)
                     {
@@ -396,13 +396,13 @@ namespace DradaZo
                         if (xx1 < 0 || xx1 >= width - 1 || yy1 < 0 || yy1 >= height - 1)
                             continue;
                         value += value1;
-                        record++;
+                        insideCount++;
                     }
                     coor1 = coor1 / len2count;
                     coor2 = coor2 / len2count;
-                    if (record > 0)
+                    if (insideCount > 0)
                     {
-                        value = value / record;
+                        value = value / insideCount;
                         listvalue.Add(value);
                     }
                     else
