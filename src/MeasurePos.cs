@@ -374,7 +374,7 @@ namespace DradaZo
             {
                 List<Point2f> listpf = new List<Point2f>();
                 List<double> listvalue = new List<double>();
-                float coor1 = 0, coor2 = 0;
+                float coorX = 0, coorY = 0;
                 double value = 0;
                 float xx1 = 0, yy1 = 0;
                 double value1 = 0;
@@ -382,8 +382,8 @@ namespace DradaZo
                 //按行卷积
                 for (int i = 0; i < len1count; i++)
                 {
-                    coor1 = 0;
-                    coor2 = 0;
+                    coorX = 0;
+                    coorY = 0;
                     insideCount = 0;
                     value = 0;
                     for (int j = 0; j < len2count; j++)
@@ -391,15 +391,15 @@ namespace DradaZo
                         xx1 = pt2fs[i * len2count + j].X;
                         yy1 = pt2fs[i * len2count + j].Y;
                         value1 = ptfvalues[i * len2count + j];
-                        coor1 += xx1;
-                        coor2 += yy1;
+                        coorX += xx1;
+                        coorY += yy1;
                         if (xx1 < 0 || xx1 >= width - 1 || yy1 < 0 || yy1 >= height - 1)
                             continue;
                         value += value1;
                         insideCount++;
                     }
-                    coor1 = coor1 / len2count;
-                    coor2 = coor2 / len2count;
+                    coorX = coorX / len2count;
+                    coorY = coorY / len2count;
                     if (insideCount > 0)
                     {
                         value = value / insideCount;
@@ -409,7 +409,7 @@ namespace DradaZo
                     {
                         listvalue.Add(0);
                     }
-                    listpf.Add(new Point2f(coor1, coor2));
+                    listpf.Add(new Point2f(coorX, coorY));
                 }
                 //计算梯度
                 for (int ii = 0; ii < listpf.Count - 1; ii++)
@@ -423,9 +423,9 @@ namespace DradaZo
                     {
                         value = listvalue[ii + 1] - listvalue[ii];
                     }
-                    coor1 = (listpf[ii].X + listpf[ii + 1].X) * 0.5f;
-                    coor2 = (listpf[ii].Y + listpf[ii + 1].Y) * 0.5f;
-                    pt2faxis.Add(new Point2f(coor1, coor2));
+                    coorX = (listpf[ii].X + listpf[ii + 1].X) * 0.5f;
+                    coorY = (listpf[ii].Y + listpf[ii + 1].Y) * 0.5f;
+                    pt2faxis.Add(new Point2f(coorX, coorY));
                     gradients.Add(value);
                 }
             }
