@@ -376,8 +376,8 @@ namespace DradaZo
                 List<double> listvalue = new List<double>();
                 float coorX = 0, coorY = 0;
                 double value = 0;
-                float xx1 = 0, yy1 = 0;
-                double value1 = 0;
+                float ptX = 0, ptY = 0;
+                double ptValue = 0;
                 int insideCount = 0;
                 //按行卷积
                 for (int i = 0; i < len1count; i++)
@@ -388,14 +388,14 @@ namespace DradaZo
                     value = 0;
                     for (int j = 0; j < len2count; j++)
                     {
-                        xx1 = pt2fs[i * len2count + j].X;
-                        yy1 = pt2fs[i * len2count + j].Y;
-                        value1 = ptfvalues[i * len2count + j];
-                        coorX += xx1;
-                        coorY += yy1;
-                        if (xx1 < 0 || xx1 >= width - 1 || yy1 < 0 || yy1 >= height - 1)
+                        ptX = pt2fs[i * len2count + j].X;
+                        ptY = pt2fs[i * len2count + j].Y;
+                        ptValue = ptfvalues[i * len2count + j];
+                        coorX += ptX;
+                        coorY += ptY;
+                        if (ptX < 0 || ptX >= width - 1 || ptY < 0 || ptY >= height - 1)
                             continue;
-                        value += value1;
+                        value += ptValue;
                         insideCount++;
                     }
                     coorX = coorX / len2count;
