@@ -145,12 +145,12 @@ namespace DradaZo
       Mzz /= points.Count;
 
       //Computing coefficients A best fit to hyperbola close to parabola
-      double temp1 = Mxx + Myy;
-      double temp2 = Mxx * Myy - Mxy * Mxy;
-      double temp3 = Mzz - temp1 * temp1;
-      A2 = 4.0 * temp2 - 3.0 * temp1 * temp1 - Mzz;
-      A1 = temp3 * temp1 + 4.0 * temp2 * temp1 - Mxz * Mxz - Myz * Myz;
-      A0 = Mxz * (Mxz * Myy - Myz * Mxy) + Myz * (Myz * Mxx - Mxz * Mxy) - temp3 * temp2;
+      double Mz = Mxx + Myy;
+      double CovXY = Mxx * Myy - Mxy * Mxy;
+      double VarZ = Mzz - Mz * Mz;
+      A2 = 4.0 * CovXY - 3.0 * Mz * Mz - Mzz;
+      A1 = VarZ * Mz + 4.0 * CovXY * Mz - Mxz * Mxz - Myz * Myz;
+      A0 = Mxz * (Mxz * Myy - Myz * Mxy) + Myz * (Myz * Mxx - Mxz * Mxy) - VarZ * CovXY;
       A22 = A2 + A2;
       Dy = A0;
       oldg = 0.0;
@@ -166,12 +166,12 @@ namespace DradaZo
       }
 
       //compute parameters of found parameters
-      Det = oldg * oldg - oldg * temp1 + temp2;
+      Det = oldg * oldg - oldg * Mz + CovXY;
       double X = (Mxz * (Myy - oldg) - Myz * Mxy) / (Det * 2);
       double Y = (Myz * (Mxx - oldg) - Mxz * Mxy) / (Det * 2);
       ptfCnt.X = (float)(X + Xav);
       ptfCnt.Y = (float)(Y + Yav);
-      radius = Math.Sqrt(X * X + Y * Y + temp1 - oldg - oldg);
+      radius = Math.Sqrt(X * X + Y * Y + Mz - oldg - oldg);
     }
 
     //最小二乘法，非精确拟合
