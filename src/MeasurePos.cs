@@ -29,8 +29,8 @@ namespace DradaZo
             double pt_X = ptsMat.At<double>(0, 0);
             double pt_Y = ptsMat.At<double>(1, 0);
             double[,] srcTri = { { 1, 0, pt_X - length1 * 0.5 }, { 0, 1, pt_Y - length2 * 0.5 } };//平移，长距离时需变小
-            using Mat rotM2 = Mat.FromPixelData(2, 3, MatType.CV_64FC1, srcTri); //变换矩阵
-            Cv2.WarpAffine(image, image, rotM2, new OpenCvSharp.Size(length1, length2), InterpolationFlags.Cubic | InterpolationFlags.WarpInverseMap);	//通过上一步长的仿射矩阵对原始图像进行仿射变换，获取旋转矫正过的图像
+            using Mat shiftM = Mat.FromPixelData(2, 3, MatType.CV_64FC1, srcTri); //变换矩阵
+            Cv2.WarpAffine(image, image, shiftM, new OpenCvSharp.Size(length1, length2), InterpolationFlags.Cubic | InterpolationFlags.WarpInverseMap);	//通过上一步长的仿射矩阵对原始图像进行仿射变换，获取旋转矫正过的图像
         }
         /// <summary>
         /// 通过一阶高斯核对采样矩阵进行滤波
